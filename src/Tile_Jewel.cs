@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class Tile_Jewel : Tile_Destructible
+{
+	public Transform rotator;
+
+	public override void OnRemovedFromPool()
+	{
+		base.OnRemovedFromPool();
+		if (rotator != null)
+		{
+			float num = 180f + Random.Range(-25f, 25f);
+			rotator.localEulerAngles = new Vector3(0f, num, 0f);
+		}
+	}
+}

@@ -1,0 +1,53 @@
+public class UIStatWidgetTilesDrilled : UIStatWidget
+{
+    public TileType tileType;
+    public bool isTotal = false;
+
+    protected override string GetValueText()
+    {
+        if (isTotal)
+        {
+            if (this.statPercText != null)
+            {
+                this.statPercText.gameObject.SetActive(false);
+            }
+            return Panel_Stats.inst.saveDataContainer.tilesDrilled.GetTotal().ToString();
+        }
+        else
+        {
+            var count = Panel_Stats.inst.saveDataContainer.tilesDrilled.GetCount((int)tileType);
+            if (this.statPercText != null)
+            {
+                var total = Panel_Stats.inst.saveDataContainer.tilesDrilled.GetTotal();
+                if (total == 0 && count == 0)
+                {
+                    this.statPercText.text = "0.00%";
+                }
+                else
+                {
+                    this.statPercText.text = string.Format("{0:0.00}%", ((float)count / total) * 100f);
+                }
+            }
+            return count.ToString();
+        }
+    }
+
+    protected override string GetThisRunText()
+    {
+        int count = 0;
+        if (isTotal)
+        {
+            count = Panel_Stats.inst.playerContainer.tilesDrilled.GetTotal();
+        }
+        else
+        {
+            count = Panel_Stats.inst.playerContainer.tilesDrilled.GetCount((int)tileType);
+        }
+
+        if (count != 0)
+        {
+            return count.ToString();
+        }
+        return string.Empty;
+    }
+}
