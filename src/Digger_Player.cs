@@ -795,7 +795,7 @@ public sealed class Digger_Player : Digger
             }
             if (activeBet.progress >= (float)activeBet.card.RequiredAmount)
             {
-                activeBet.progress -= (float)activeBet.card.RequiredAmount;
+                activeBet.progress -= activeBet.card.RequiredAmount;
                 num += activeBet.card.betReward;
                 CardM.inst.currentCardBonusInfo.flashCards.Add(activeBet.card);
             }

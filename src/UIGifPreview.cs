@@ -36,7 +36,7 @@ public class UIGifPreview : MonoBehaviour
 
 	private void Update()
 	{
-		if (GM.inst.currentSaveData.ShareMode == ShareMode.GIF && Time.unscaledTime > nextUpdate)
+		if (GM.inst.currentSaveData.ShareMode == ShareMode.Gif && Time.unscaledTime > nextUpdate)
 		{
 			if (LM.inst.recorder.snapshots.Count > 0)
 			{

@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using UnityEngine.UI;
+
+// The cards' part of the scene: CardM and its catalogue (src/Data/Cards.json), the card bar, the card, gift, set and shop panels, Purchaser, AdManager.
+public static partial class Scene {
+	class CardCatalogue {
+		public List<JsonObject> cards;
+		public List<CardSetEntry> sets;
+		public List<int> firstPack, secondPack;
+		public int earlyHeadstartCard;
+		public string[] giftPackNames, giftPackIDs;
+	}
+	class CardSetEntry {
+		public string name;
+		public int setId, cost;
+		public List<int> cards;
+	}
+
+	static GameObject cardPrefabs;
+
+	static partial void BuildCards(){
+		CardM cm = Add<CardM>("CardM");
+		LoadCardCatalogue(cm);
+		Add<AdManager>("AdManager");
+		Add<Purchaser>("Purchaser");
+		cardPrefabs = new GameObject("CardPrefabs");
+		cardPrefabs.SetActive(false);
+
+		UICardSlotManager bar = UI<UICardSlotManager>("UICardSlotManager", root.transform);
+		bar.cardSlotsRect = Kids<RectTransform>(bar, "cardSlotsRect", 3);
+		bar.emptyRects = Kids<RectTransform>(bar, "emptyRects", 3);
+		bar.emptySlots = Objs(bar, "emptySlots", 3);
+		bar.removeButtons = Objs(bar, "removeButtons", 3);
+		bar.glowSlots = Kids<Image>(bar, "glowSlots", 3);
+		for(int i = 0; i < 3; i++) bar.slots.Add(Slot("slot" + i, bar.cardSlotsRect[i]));
+
+		Panel_CardRevive revive = UI<Panel_CardRevive>("Panel_CardRevive", root.transform);
+		revive.inGameCards = new UICardSlot[3];
+		for(int i = 0; i < 3; i++) revive.inGameCards[i] = Slot("inGameCard" + i, revive.inGameCardsCanvas.transform);
+		revive.inGameEmpty = Objs(revive.inGameCardsCanvas, "inGameEmpty", 3);
+		revive.inGameBlocker = Objs(revive.inGameCardsCanvas, "inGameBlocker", 3);
+		revive.inGameGlow = Kids<CanvasGroup>(revive.inGameCardsCanvas, "inGameGlow", 3);
+		Nest(revive, revive.root, revive.inGameCardsCanvas.gameObject);
+		revive.root.SetActive(false);
+
+		Panel_GiftPackAward gift = UI<Panel_GiftPackAward>("Panel_GiftPackAward", root.transform);
+		Nest(gift, gift._root);
+		gift._canvas = gift._root.AddComponent<CanvasGroup>();
+		gift.cardPosRects = Kids<RectTransform>(gift.cardsOffset, "cardPosRect", 12);
+		gift.giftCards = new UICardSlot[12];
+		for(int i = 0; i < 12; i++){
+			gift.giftCards[i] = Slot("giftCard" + i, gift.cardPosRects[i]);
+			gift.giftCards[i].gameObject.SetActive(false);
+		}
+		gift.firstGiftRoot.SetActive(false);
+		gift.doubleTimeRoot.SetActive(false);
+		gift.coinsRoot.SetActive(false);
+		screenButtons.Add(UI<Button>("TapToContinue", gift._root.transform));
+		gift._root.SetActive(false);
+
+		Panel_CardInventory inv = UI<Panel_CardInventory>("Panel_CardInventory", root.transform);
+		inv.cardSlotPrefab = Slot("UICardSlot", cardPrefabs.transform);
+		inv.forcedCardSelection = new UICardSlot[3];
+		GameObject forced = inv._rootForced;
+		inv._slotsRectForced = Kids<RectTransform>(forced.transform, "_slotsRectForced", 3);
+		for(int i = 0; i < 3; i++) inv.forcedCardSelection[i] = Slot("forcedCard" + i, inv._slotsRectForced[i]);
+		Nest(inv, inv._root, forced);
+		inv._rootRect = (RectTransform)inv._root.transform;
+		inv._rootRectForced = (RectTransform)forced.transform;
+		inv._canvas = inv._root.AddComponent<CanvasGroup>();
+		inv._canvasForced = forced.AddComponent<CanvasGroup>();
+		inv.cardSlotRoot.SetParent(inv.scrollingRect, false);
+		inv.cardSetHelpSlot.featuredCardSlots = SlotRow("featuredCard", inv.cardSetHelpSlot.transform, 3);
+		inv.cardSetHelpSlot.transform.SetParent(inv.cardSetsHelp.transform, false);
+		inv.cardSetsHelp.SetActive(false);
+		inv.fingerSwipeAnim.SetActive(false);
+		UIRectArea area = UI<UIRectArea>("UIRectArea", inv._root.transform);
+		area.myRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 600f);
+		inv._root.SetActive(false);
+		forced.SetActive(false);
+
+		Panel_CardSets sets = UI<Panel_CardSets>("Panel_CardSets", root.transform);
+		Nest(sets, sets._root);
+		sets.content.SetParent(sets._root.transform, false);
+		sets.cardSetPrefab = UI<UICardSet>("UICardSet", sets.content);
+		sets.cardSetPrefab._transform = (RectTransform)sets.cardSetPrefab.transform;
+		sets.cardSetPrefab.slots = SlotRow("setCard", sets.cardSetPrefab.displayRoot.transform, 3);
+		sets.cardSetPrefab.gameObject.SetActive(false);
+		sets._root.SetActive(false);
+
+		Panel_Shop shop = UI<Panel_Shop>("Panel_Shop", root.transform);
+		Nest(shop, shop._root);
+		Transform c2 = shop.content;
+		UIShopWidget_FeaturedCard featuredCards = UI<UIShopWidget_FeaturedCard>("FeaturedCards", c2);
+		featuredCards.dailyCardSlots = SlotRow("dailyCard", featuredCards.transform, 2);
+		featuredCards.dailyCardKeys = Kids<UIKey_CoinButton>(featuredCards, "dailyCardKey", 2);
+		UIShopWidget_FeaturedSet featuredSet = UI<UIShopWidget_FeaturedSet>("FeaturedSet", c2);
+		featuredSet.featuredCardSlots = SlotRow("featuredCard", featuredSet.transform, 3);
+		UIShopWidget_WeekendSet weekend = UI<UIShopWidget_WeekendSet>("WeekendSet", c2);
+		weekend.cardSlots = SlotRow("weekendCard", weekend.weekendRoot.transform, 3);
+		shop.featuredWidget = featuredSet;
+		shop.widgets = new UIShopWidget[]{
+			UI<UIShopWidget_FreeGift>("FreeGift", c2), featuredCards, featuredSet, UI<UIShopWidget_MediumPack>("MediumPack", c2),
+			UI<UIShopWidget_LargePack>("LargePack", c2), weekend, UI<UIShopWidget_AdWatchBonus>("AdWatchBonus", c2),
+			UI<UIShopWidget_TimeDoubler>("TimeDoubler", c2), UI<UIShopWidget_VIP>("VIP", c2)
+		};
+		foreach(UIShopWidget w in shop.widgets){
+			w.root = w.gameObject;
+			w._rectTransform = (RectTransform)w.transform;
+			w._rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 200f);
+		}
+		shop._root.SetActive(false);
+	}
+
+	static partial void WireCards(){
+		foreach(UICardSlot s in root.GetComponentsInChildren<UICardSlot>(true)) FixSlot(s);
+		FixSlot(Find<Panel_CardInventory>().cardSlotPrefab);
+		Find<Panel_CardInventory>().currentCard = null;
+	}
+
+	static void LoadCardCatalogue(CardM cm){
+		CardCatalogue cat = TinyJSON.JSON.Load(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "Cards.json"))).Make<CardCatalogue>();
+		var make = typeof(TinyJSON.Variant).GetMethod("Make");
+		cm.availableCards.Clear();
+		foreach(JsonObject o in cat.cards){
+			Type type = typeof(Card).Assembly.GetType((string)o["type"]);
+			Card card = (Card)make.MakeGenericMethod(type).Invoke(TinyJSON.JSON.Load(o.ToJsonString()), null);
+			card.name = (string)o["name"];
+			card.cardName = "CARD_" + card.name.ToUpper();
+			card.cardDescription = card.cardName + "_DESC";
+			card.analyticName = card.name;
+			cm.availableCards.Add(card);
+		}
+		cm.indexedCards = new List<Card>(cm.availableCards);
+		cm.availableCardSets.Clear();
+		foreach(CardSetEntry e in cat.sets){
+			CardSet set = ScriptableObject.CreateInstance<CardSet>();
+			set.name = e.name;
+			set.setId = e.setId;
+			set.cost = e.cost;
+			set.cardSetName = "SET_" + e.name.ToUpper();
+			set.cardSetDescription = set.cardSetName + "_DESC";
+			set.contents = e.cards.ConvertAll(cm.GetCard);
+			cm.availableCardSets.Add(set);
+		}
+		cm.firstPackContents = cat.firstPack.ConvertAll(cm.GetCard);
+		cm.secondPackContents = cat.secondPack.ConvertAll(cm.GetCard);
+		cm.earlyHeadstartCard = cm.GetCard(cat.earlyHeadstartCard);
+		cm.todaysSet = null;
+		cm.giftPackNames = cat.giftPackNames;
+		cm.giftPackIDs = cat.giftPackIDs;
+		cm.familyColors = new Color[]{ Color.grey, new Color(1f, 0.6f, 0.1f), new Color(0.2f, 0.6f, 1f), new Color(1f, 0.85f, 0.1f), new Color(0.6f, 0.2f, 0.8f), new Color(0.9f, 0.2f, 0.2f), new Color(0.3f, 0.8f, 0.3f), Color.white };
+		cm.familyColorsFrame = (Color[])cm.familyColors.Clone();
+		cm.rarityColors = new Color[]{ Color.white, new Color(0.2f, 0.6f, 1f), new Color(0.7f, 0.3f, 1f) };
+		cm.defaultFamilySprites.Clear();
+		foreach(CardFamily f in Enum.GetValues(typeof(CardFamily))){
+			Sprite s = Sprite.Create(null, new Rect(0f, 0f, 128f, 128f), new Vector2(0.5f, 0.5f));
+			s.name = "Family" + f;
+			cm.defaultFamilySprites.Add(s);
+		}
+	}
+
+	// A UI object with a RectTransform under parent, with component T.
+	static T UI<T>(string name, Transform parent) where T : Component {
+		GameObject go = new GameObject(name, typeof(RectTransform));
+		go.transform.SetParent(parent, false);
+		return go.AddComponent<T>();
+	}
+
+	static T[] Kids<T>(Component owner, string name, int n) where T : Component {
+		T[] kids = new T[n];
+		for(int i = 0; i < n; i++) kids[i] = UI<T>(name + i, owner.transform);
+		return kids;
+	}
+
+	static GameObject[] Objs(Component owner, string name, int n) {
+		return Array.ConvertAll(Kids<RectTransform>(owner, name, n), t => t.gameObject);
+	}
+
+	static UICardSlot Slot(string name, Transform parent){
+		return FixSlot(UI<UICardSlot>(name, parent));
+	}
+
+	static UICardSlot[] SlotRow(string name, Transform parent, int n){
+		UICardSlot[] row = new UICardSlot[n];
+		for(int i = 0; i < n; i++) row[i] = Slot(name + i, parent);
+		return row;
+	}
+
+	// What the prefab held: the slot's own rect as _transform, no card yet.
+	static UICardSlot FixSlot(UICardSlot s){
+		s._transform = s.gameObject.AddComponent<RectTransform>();
+		s.cachedCard = null;
+		return s;
+	}
+
+	// Moves the panel's content (its filled-in children) under its root object, so closing the root hides it.
+	static void Nest(Component panel, GameObject panelRoot, params GameObject[] keep){
+		List<Transform> kids = new List<Transform>();
+		foreach(Transform t in panel.transform) kids.Add(t);
+		foreach(Transform t in kids)
+			if(t.gameObject != panelRoot && Array.IndexOf(keep, t.gameObject) < 0) t.SetParent(panelRoot.transform, false);
+	}
+}

@@ -1,0 +1,10 @@
+public enum AdTimerType
+{
+	EndGameBanner,
+	MediumCardPack,
+	DoubleGems,
+	CardRecharge,
+	AutoDigbots,
+	WeekendDeal,
+	TimedDblGems
+}

@@ -1,0 +1,12 @@
+public enum ArrowButtonType
+{
+	Settings,
+	Missions,
+	Stats,
+	Digbots,
+	GameCentre,
+	Video,
+	Google,
+	LeaderboardsGP,
+	ArrowClose
+}

@@ -1,0 +1,5 @@
+public enum BadGuyType
+{
+	Exploder,
+	HorizontalTunneller
+}

@@ -1,0 +1,5 @@
+public enum CardBetType
+{
+	Depth,
+	Drilling
+}

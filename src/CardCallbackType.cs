@@ -1,0 +1,7 @@
+public enum CardCallbackType
+{
+	DrillTile,
+	DrillLava,
+	ReceivedCashFromTile,
+	ReceiveCashFromKillingEnemy
+}

@@ -1,0 +1,5 @@
+public enum CardFilter
+{
+	None = 0,
+	OnlyAvailable = 1
+}

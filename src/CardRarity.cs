@@ -1,0 +1,6 @@
+public enum CardRarity
+{
+	Common = 0,
+	Rare = 1,
+	Epic = 2
+}

@@ -1,0 +1,5 @@
+public class CardSetData
+{
+	public int id;
+	public int timesPurchased;
+}

@@ -1,0 +1,8 @@
+public enum ContainerFocusReason
+{
+	Initial,
+	Spawn,
+	CameFromSomewhere,
+	FocusMovedDownStack,
+	NavigatedToNewStack
+}

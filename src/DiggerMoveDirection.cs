@@ -1,0 +1,8 @@
+public enum DiggerMoveDirection
+{
+	None,
+	Up,
+	Down,
+	Left,
+	Right
+}

@@ -1,0 +1,7 @@
+public enum IAPItem
+{
+	LargePack,
+	TimeDoubler,
+	VIPPass,
+	AutoDigBots
+}

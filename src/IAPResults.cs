@@ -1,0 +1,6 @@
+public enum IAPResults
+{
+	Success,
+	Paid = Success,
+	Failed
+}

@@ -1,0 +1,10 @@
+public enum KillReason
+{
+	None,
+	Digger,
+	Explosion,
+	Laser,
+	Lava,
+	CaveIn,
+	Volume
+}

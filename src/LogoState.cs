@@ -1,0 +1,6 @@
+public enum LogoState
+{
+	Show,
+	Half,
+	Hide
+}

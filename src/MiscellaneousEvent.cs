@@ -1,0 +1,9 @@
+public enum MiscellaneousEvent
+{
+	CausedExplosion,
+	TotalCash,
+	BestDepth,
+	BestGems,
+	GiftPacksOpened,
+	CurrentLevel
+}

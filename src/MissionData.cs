@@ -1,0 +1,5 @@
+public class MissionData
+{
+	public int level = 1;
+	public int progress;
+}

@@ -1,0 +1,10 @@
+public enum MissionType
+{
+	Unlock,
+	DigMetres,
+	CollectGems,
+	DrillTiles,
+	ExplodeTiles,
+	KillBadGuys,
+	DigBotGems
+}

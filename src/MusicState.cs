@@ -1,0 +1,5 @@
+public enum MusicState
+{
+	Menu,
+	Game
+}

@@ -1,0 +1,6 @@
+public enum ParticleIntensity
+{
+	Low,
+	Medium,
+	Yolo
+}

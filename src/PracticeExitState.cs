@@ -1,0 +1,6 @@
+public enum PracticeExitState
+{
+	Manual,
+	Death,
+	End
+}

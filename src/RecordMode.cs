@@ -1,0 +1,6 @@
+public enum RecordMode
+{
+	Auto,
+	Manual,
+	Broadcast
+}

@@ -1,0 +1,5 @@
+public enum ShareMode
+{
+	Screenshot,
+	Gif
+}

@@ -1,0 +1,9 @@
+// Stand-in for the Unity engine (headless): Gizmos (editor drawing, does nothing).
+namespace UnityEngine
+{
+	public static class Gizmos
+	{
+		public static Color color { get; set; } = Color.white;
+		public static void DrawWireSphere(Vector3 center, float radius) { }
+	}
+}
