@@ -29,8 +29,9 @@ public static partial class Scene {
 		Add<Purchaser>("Purchaser");
 		cardPrefabs = new GameObject("CardPrefabs");
 		cardPrefabs.SetActive(false);
+		Transform canvas = Find<UICanvasController>().transform;
 
-		UICardSlotManager bar = UI<UICardSlotManager>("UICardSlotManager", root.transform);
+		UICardSlotManager bar = UI<UICardSlotManager>("UICardSlotManager", canvas);
 		bar.cardSlotsRect = Kids<RectTransform>(bar, "cardSlotsRect", 3);
 		bar.emptyRects = Kids<RectTransform>(bar, "emptyRects", 3);
 		bar.emptySlots = Objs(bar, "emptySlots", 3);
@@ -38,7 +39,7 @@ public static partial class Scene {
 		bar.glowSlots = Kids<Image>(bar, "glowSlots", 3);
 		for(int i = 0; i < 3; i++) bar.slots.Add(Slot("slot" + i, bar.cardSlotsRect[i]));
 
-		Panel_CardRevive revive = UI<Panel_CardRevive>("Panel_CardRevive", root.transform);
+		Panel_CardRevive revive = UI<Panel_CardRevive>("Panel_CardRevive", canvas);
 		revive.inGameCards = new UICardSlot[3];
 		for(int i = 0; i < 3; i++) revive.inGameCards[i] = Slot("inGameCard" + i, revive.inGameCardsCanvas.transform);
 		revive.inGameEmpty = Objs(revive.inGameCardsCanvas, "inGameEmpty", 3);
@@ -47,7 +48,7 @@ public static partial class Scene {
 		Nest(revive, revive.root, revive.inGameCardsCanvas.gameObject);
 		revive.root.SetActive(false);
 
-		Panel_GiftPackAward gift = UI<Panel_GiftPackAward>("Panel_GiftPackAward", root.transform);
+		Panel_GiftPackAward gift = UI<Panel_GiftPackAward>("Panel_GiftPackAward", canvas);
 		Nest(gift, gift._root);
 		gift._canvas = gift._root.AddComponent<CanvasGroup>();
 		gift.cardPosRects = Kids<RectTransform>(gift.cardsOffset, "cardPosRect", 12);
@@ -62,7 +63,7 @@ public static partial class Scene {
 		screenButtons.Add(UI<Button>("TapToContinue", gift._root.transform));
 		gift._root.SetActive(false);
 
-		Panel_CardInventory inv = UI<Panel_CardInventory>("Panel_CardInventory", root.transform);
+		Panel_CardInventory inv = UI<Panel_CardInventory>("Panel_CardInventory", canvas);
 		inv.cardSlotPrefab = Slot("UICardSlot", cardPrefabs.transform);
 		inv.forcedCardSelection = new UICardSlot[3];
 		GameObject forced = inv._rootForced;
@@ -83,7 +84,7 @@ public static partial class Scene {
 		inv._root.SetActive(false);
 		forced.SetActive(false);
 
-		Panel_CardSets sets = UI<Panel_CardSets>("Panel_CardSets", root.transform);
+		Panel_CardSets sets = UI<Panel_CardSets>("Panel_CardSets", canvas);
 		Nest(sets, sets._root);
 		sets.content.SetParent(sets._root.transform, false);
 		sets.cardSetPrefab = UI<UICardSet>("UICardSet", sets.content);
@@ -92,7 +93,7 @@ public static partial class Scene {
 		sets.cardSetPrefab.gameObject.SetActive(false);
 		sets._root.SetActive(false);
 
-		Panel_Shop shop = UI<Panel_Shop>("Panel_Shop", root.transform);
+		Panel_Shop shop = UI<Panel_Shop>("Panel_Shop", canvas);
 		Nest(shop, shop._root);
 		Transform c2 = shop.content;
 		UIShopWidget_FeaturedCard featuredCards = UI<UIShopWidget_FeaturedCard>("FeaturedCards", c2);
@@ -113,13 +114,19 @@ public static partial class Scene {
 			w._rectTransform = (RectTransform)w.transform;
 			w._rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 200f);
 		}
+		((UIShopWidget_TimeDoubler)shop.widgets[7]).buyButton.item = IAPItem.TimeDoubler;
+		((UIShopWidget_VIP)shop.widgets[8]).buyButton.item = IAPItem.VIPPass;
 		shop._root.SetActive(false);
+		inv.cancelGoesBack = sets.cancelGoesBack = shop.cancelGoesBack = true;
 	}
 
 	static partial void WireCards(){
 		foreach(UICardSlot s in root.GetComponentsInChildren<UICardSlot>(true)) FixSlot(s);
 		FixSlot(Find<Panel_CardInventory>().cardSlotPrefab);
 		Find<Panel_CardInventory>().currentCard = null;
+		foreach(LocalizationLabel_Format l in cardPrefabs.GetComponentsInChildren<LocalizationLabel_Format>(true)) l.targetLabel.gameObject.name = l.gameObject.name;
+		foreach(Type t in new[]{ typeof(UICardSlotManager), typeof(Panel_CardRevive), typeof(Panel_GiftPackAward), typeof(Panel_CardInventory), typeof(Panel_CardSets), typeof(Panel_Shop) })
+			foreach(LocalizationLabel_Format l in ((Component)root.GetComponentInChildren(t, true)).GetComponentsInChildren<LocalizationLabel_Format>(true)) l.targetLabel.gameObject.name = l.gameObject.name;
 	}
 
 	static void LoadCardCatalogue(CardM cm){

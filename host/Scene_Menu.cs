@@ -26,6 +26,7 @@ public static partial class Scene {
 		pre.tapToBegin.text = "SWIPE DOWN TO DIG";
 		pre.tapToBegin.transform.SetParent(pre.tapToBeginCanvas.transform, false);
 		pre.tapToBeginCanvas.transform.SetParent(pre.tapCanvasGroup.transform, false);
+		pre.spriteAnimator.lookSprites = new[]{ "Look0", "Look1", "Look2" }.Select(n => { Sprite sp = Sprite.Create(null, new Rect(0f, 0f, 64f, 64f), new Vector2(0.5f, 0.5f)); sp.name = n; return sp; }).ToArray();
 		Button tapToStart = pre.tapCanvasGroup.gameObject.AddComponent<Button>();
 		tapToStart.onClick.AddListener(pre.OnClickedStartGame);
 		screenButtons.Add(tapToStart);
@@ -34,6 +35,7 @@ public static partial class Scene {
 		pre.loadingIcon.gameObject.SetActive(false);
 		pre.digbyCanvas.gameObject.SetActive(false);
 		pre.logoRoot.SetActive(false);
+		foreach(UINotification n in new[]{ pre.missionNotification, pre.digBotsNotification }) n.number.transform.SetParent(n.root.transform, false);
 		foreach(GameObject g in new[]{ pre.canvasTutorialCards, pre.cardsButtonTutorialBlocker, pre.canvasTutorialGift, pre.giftButtonTutorialBlocker, pre.canvasTutorialDigBot, pre.missionNotification.root, pre.digBotsNotification.root }) g.SetActive(false);
 
 		Panel_Settings settings = Panel<Panel_Settings>(canvas, s => s._root, true);
@@ -95,7 +97,8 @@ public static partial class Scene {
 		Panel_PreGame pre = Find<Panel_PreGame>();
 		if(pre.logoRoot.activeInHierarchy && pre.logoCanvas.alpha > 0f) sb.AppendLine("logo: " + pre.currentLogoState);
 		UIContainer top = UIContainer.currentContainer;
-		if(top != null) sb.AppendLine("buttons: " + string.Join(" ", top.GetComponentsInChildren<UIKey>().Where(k => !k.disabled).Select(k => k.gameObject.name)));
+		string keys = top == null ? "" : string.Join(" ", top.GetComponentsInChildren<UIKey>().Where(k => !k.disabled).Select(k => k.gameObject.name));
+		if(keys.Length > 0) sb.AppendLine("buttons: " + keys);
 		UIArrowMenuController arrows = UIArrowMenuController.inst;
 		if(top == pre && arrows.canvas.alpha > 0f) sb.AppendLine("arrow menu: " + string.Join(" ", arrows.buttons.Where(b => b.canvas.alpha > 0f).Select(b => b.gameObject.name)));
 	}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
@@ -38,11 +39,11 @@ public static partial class Scene {
 		RunTile<Tile_Destructible>(lm, TileType.Destructible, 0, dust).hitsRequired = 3;
 		RunTile<Tile_Destructible>(lm, TileType.DestructibleTough, 1, dust).hitsRequired = 8;
 		RunTile<Tile_Kill>(lm, TileType.DestructibleKill, 0, dust).canAiDig = false;
-		((Tile_Explode)RunTile<Tile_Explode>(lm, TileType.DestructibleExplode, 0, dust)).explodeRadius = 2.5f;
+		RunTile<Tile_Explode>(lm, TileType.DestructibleExplode, 0, dust).explodeRadius = 2.5f;
 		RunTile<Tile_StaticInvincible>(lm, TileType.InvincibleVisible, 0, null).isInvincible = true;
 		int[] jewelValues = { 5, 10, 15, 20, 25, 30, 40, 50, 60, 75 };
 		for(TileType t = TileType.Gem; t <= TileType.JewelWhite; t++) RunTile<Tile_Jewel>(lm, t, jewelValues[t - TileType.Gem], dust).hitsRequired = 3;
-		Tile_Laser laser = (Tile_Laser)RunTile<Tile_Laser>(lm, TileType.Laser, 2, dust);
+		Tile_Laser laser = RunTile<Tile_Laser>(lm, TileType.Laser, 2, dust);
 		laser.hitsRequired = 3;
 		laser.redKillEffect = laser.yellowKillEffect = laser.redDeathEffect = laser.yellowDeathEffect = dust;
 		laser._triggerCollider.isTrigger = true;
@@ -97,7 +98,7 @@ public static partial class Scene {
 		LM lm = LM.inst;
 		Digger_Player p = Digger_Player.PrimaryPlayer;
 		if(lm == null || p == null || lm.currentState == LevelState.None) return;
-		sb.AppendLine(string.Format("run: {0} depth {1}m gems {2} level {3}{4}{5}{6}", lm.currentState, p.bestDepth, p.cashEarned + p.cashQueue.Count, p.level,
+		sb.AppendLine(string.Format("run: {0} depth {1}m gems {2} level {3}{4}{5}{6}", lm.currentState, p.bestDepth, p.cashEarned + p.cashQueue.Sum(), p.level,
 			lm.practiceMode ? " practice" : "", lm.tutorialActive ? " tutorial" : "", p.IsDead ? " dead" : ""));
 		Dictionary<(int, int), char> map = new Dictionary<(int, int), char>();
 		foreach(Chunk c in lm.spawnedChunks)
@@ -155,7 +156,7 @@ public static partial class Scene {
 		}
 	}
 
-	static Tile RunTile<T>(LM lm, TileType type, int value, PooledObject effect) where T : Tile {
+	static T RunTile<T>(LM lm, TileType type, int value, PooledObject effect) where T : Tile {
 		T t = RunPrefab<T>("Tile_" + type, RunTileLayer);
 		t.tileType = type;
 		t.tileValue = value;
@@ -164,7 +165,8 @@ public static partial class Scene {
 		t._collider = t.gameObject.AddComponent<BoxCollider>();
 		t._renderer.sharedMaterial = new Material { name = type.ToString() };
 		RunPrune(t);
-		return lm.tilePrefabs[(int)type] = t;
+		lm.tilePrefabs[(int)type] = t;
+		return t;
 	}
 
 	static T RunDigger<T>(string name, PooledObject effect) where T : Digger {
@@ -217,7 +219,9 @@ public static partial class Scene {
 				PlayerTrigger trigger = RunKid<PlayerTrigger>(chunk._root, "Trigger_" + w[1] + "_" + w[2]);
 				trigger.transform.localPosition = new Vector3(int.Parse(w[1]), int.Parse(w[2]), 0f);
 				trigger.gameObject.layer = RunTriggerLayer;
-				trigger.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+				BoxCollider box = trigger.gameObject.AddComponent<BoxCollider>();
+				box.isTrigger = true;
+				box.size = Vector3.one * 0.2f;
 				trigger.inputRestriction = Enum.Parse<Digger_Player.InputRestriction>(w[3]);
 				trigger.requiredMoveDirection = Enum.Parse<DiggerMoveDirection>(w[4]);
 				trigger.chunk = chunk;

@@ -98,6 +98,7 @@ public class LM : MonoBehaviour
 	{
 		Tile_Kill.LastLavaSpawnDepth = 0f;
 		chunksSpawned = 0;
+		overrideSpawnPoint = false;
 		SaveData save = GM.inst.currentSaveData;
 		specialChunk = !save.seenSwipeMovementTutorial ? firstPlayTutorialChunk : save.BestDepth == 0 ? bombTutorialChunk : null;
 		tutorialActive = specialChunk != null;
@@ -148,7 +149,7 @@ public class LM : MonoBehaviour
 	{
 		loadingChunk = true;
 		Chunk prefab = NextChunkPrefab();
-		Chunk c = (Chunk)InstantiatePooledObject(prefab, Vector3.zero, Quaternion.identity);
+		Chunk c = prefab.isTutorialChunk ? Instantiate(prefab, poolRoot) : (Chunk)InstantiatePooledObject(prefab, Vector3.zero, Quaternion.identity);
 		c.clearedTiles.Clear();
 		c.tileJoins.Clear();
 		c.currentRotationType = prefab.isStartChunk || prefab.isTutorialChunk ? Chunk.ChunkRotationType.Normal : (Chunk.ChunkRotationType)Random.Range(0, 4);

@@ -175,8 +175,8 @@ public class Panel_CardInventory : UIContainer {
     {
         yield return new WaitForSeconds(1f);
         base.OnLostFocus(ContainerFocusReason.FocusMovedDownStack);
-        UICardSlotManager.inst.SetSlotSize(wide: true);
-        UICardSlotManager.inst.Move(state: false, instantMove: false);
+        UICardSlotManager.inst.SetSlotSize(true);
+        UICardSlotManager.inst.Move(state: false, false);
         SetCanvas(state: false);
         _rootRect.anchoredPosition = Vector2.zero;
         Go.to(_rootRect, 0.33f, new GoTweenConfig().anchoredPosition(new Vector2(0f, UICanvasController.GetHeight())).setEaseType(GoEaseType.SinusIn).onComplete(OnTweenedOut));
@@ -209,8 +209,8 @@ public class Panel_CardInventory : UIContainer {
             SetCanvas(state: true);
             SprocketInputModule.inst.blockInput = true;
             Populate();
-            UICardSlotManager.inst.SetSlotSize(wide: false);
-            UICardSlotManager.inst.Move(state: true, instantMove: false);
+            UICardSlotManager.inst.SetSlotSize(false);
+            UICardSlotManager.inst.Move(state: true, false);
             if (GM.inst.currentSaveData.NumRuns > 2 && GM.inst.currentSaveData.level > 2 && GM.inst.currentSaveData.coins > 99 && !GM.inst.currentSaveData.hasOpenedCardSets)
             {
                 Panel_Shop.inst.forceCardsetView = true;
@@ -226,7 +226,7 @@ public class Panel_CardInventory : UIContainer {
             SetCanvas(state: true);
             SprocketInputModule.inst.blockInput = true;
             PopulateRecommendedCards();
-            UICardSlotManager.inst.SetSlotSize(wide: false);
+            UICardSlotManager.inst.SetSlotSize(false);
             UICardSlotManager.inst.MoveForced(state: true);
         }
     }
@@ -249,8 +249,8 @@ public class Panel_CardInventory : UIContainer {
             UICardSlotManager.inst.OnClickedCard(UICardSlotManager.inst.activeSlot, null);
         }
         base.OnLostFocus(reason);
-        UICardSlotManager.inst.SetSlotSize(wide: true);
-        UICardSlotManager.inst.Move(state: false, instantMove: false);
+        UICardSlotManager.inst.SetSlotSize(true);
+        UICardSlotManager.inst.Move(state: false, false);
         SetCanvas(state: false);
         _rootRect.anchoredPosition = Vector2.zero;
         Go.to(_rootRect, 0.33f, new GoTweenConfig().anchoredPosition(new Vector2(0f, UICanvasController.GetHeight())).setEaseType(GoEaseType.SinusIn).onComplete(OnTweenedOut));
@@ -343,13 +343,13 @@ public class Panel_CardInventory : UIContainer {
             if (recommended.Count > k)
             {
                 forcedCardSelection[k].Populate(recommended[k], GM.inst.currentSaveData.GetCardData(recommended[k].uniqueCardId));
-                forcedCardSelection[k].SetMainCanvas(active: true);
+                forcedCardSelection[k].SetMainCanvas(true);
                 SM.inst.PlaySFX(SFXType.UI_FORCE_SHOW_CARD);
             }
             else
             {
                 forcedCardSelection[k].Populate(null, null);
-                forcedCardSelection[k].SetMainCanvas(active: false);
+                forcedCardSelection[k].SetMainCanvas(false);
             }
             Go.to(forcedCardSelection[k]._transform, 0.35f, new GoTweenConfig().scale(new Vector3(1.1f, 1.1f, 1.1f)).setEaseType(GoEaseType.SinusOut));
         }
@@ -398,7 +398,7 @@ public class Panel_CardInventory : UIContainer {
             else
             {
                 workerSlot = spawnedCardSlots[count];
-                workerSlot.SetVisualFocus(active: false);
+                workerSlot.SetVisualFocus(false);
                 workerSlot._transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
                 workerSlot.gameObject.SetActive(value: true);
                 if (count == 0)
@@ -645,7 +645,7 @@ public class Panel_CardInventory : UIContainer {
             {
                 cardID = currentCard.cachedCard.uniqueCardId;
             }
-            currentCard.SetVisualFocus(active: false);
+            currentCard.SetVisualFocus(false);
         }
         cardsCanvas.alphaTo(0.33f, 0f);
         for (int j = 0; j < spawnedCardSlots.Count; j++)
@@ -667,7 +667,7 @@ public class Panel_CardInventory : UIContainer {
         }
         if (currentCard != null)
         {
-            currentCard.SetVisualFocus(active: true);
+            currentCard.SetVisualFocus(true);
         }
         cardsCanvas.alphaTo(0.33f, 1f);
         yield return null;

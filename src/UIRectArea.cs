@@ -118,7 +118,7 @@ public class UIRectArea : MonoBehaviour
 				inertia = Vector2.zero;
 				Go.to(Panel_CardInventory.inst.currentCard._transform, 0.2f, new GoTweenConfig().anchoredPosition(new Vector2(Mathf.Abs(ideal), 0f)).setEaseType(GoEaseType.QuadOut));
 				Panel_CardInventory.inst.currentCard._transform.SetAsLastSibling();
-				Panel_CardInventory.inst.currentCard.SetGlowAndTimer(state: false);
+				Panel_CardInventory.inst.currentCard.SetGlowAndTimer(false);
 				UICardSlotManager.inst.HighlightSlot(-1);
 				if (slot > -1)
 				{

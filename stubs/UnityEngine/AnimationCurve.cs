@@ -21,15 +21,6 @@ namespace UnityEngine
 		public Keyframe[] keys { get => k.ToArray(); set { k = new List<Keyframe>(value ?? new Keyframe[0]); k.Sort((a, b) => a.time.CompareTo(b.time)); } }
 		public int length => k.Count;
 		public Keyframe this[int index] => k[index];
-		public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-		public int AddKey(Keyframe key)
-		{
-			int i = k.FindIndex(x => x.time >= key.time);
-			if (i >= 0 && k[i].time == key.time) return -1;
-			if (i < 0) i = k.Count;
-			k.Insert(i, key);
-			return i;
-		}
 
 		public float Evaluate(float time)
 		{

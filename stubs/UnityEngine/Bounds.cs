@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (headless): Bounds (axis-aligned box) with the ray test the physics stand-in uses.
+// Stand-in for the Unity engine (headless): Bounds (axis-aligned box).
 using System;
 
 namespace UnityEngine
@@ -14,34 +14,10 @@ namespace UnityEngine
 		public Vector3 min { get => m_Center - m_Extents; set => SetMinMax(value, max); }
 		public Vector3 max { get => m_Center + m_Extents; set => SetMinMax(min, value); }
 		public void SetMinMax(Vector3 min, Vector3 max) { m_Extents = (max - min) * 0.5f; m_Center = min + m_Extents; }
-		public void Encapsulate(Vector3 p) => SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
-		public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-		public void Expand(float amount) => m_Extents += new Vector3(amount, amount, amount) * 0.5f;
 
 		public bool Contains(Vector3 p) { Vector3 a = min, b = max; return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z; }
 		public bool Intersects(Bounds o) { Vector3 a = min, b = max, c = o.min, d = o.max; return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z; }
 		public Vector3 ClosestPoint(Vector3 p) => Vector3.Max(min, Vector3.Min(max, p));
-		public float SqrDistance(Vector3 p) => (ClosestPoint(p) - p).sqrMagnitude;
-
-		// Slab test: distance along the ray to where it enters the box; false if it misses or starts inside (as Unity's raycasts).
-		internal bool Enter(Vector3 o, Vector3 d, out float dist, out Vector3 normal)
-		{
-			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-			int axis = 0;
-			Vector3 lo = min, hi = max;
-			for (int i = 0; i < 3; i++)
-			{
-				if (d[i] == 0f) { if (o[i] < lo[i] || o[i] > hi[i]) { dist = 0f; normal = default; return false; } continue; }
-				float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-				if (t1 > t2) (t1, t2) = (t2, t1);
-				if (t1 > tmin) { tmin = t1; axis = i; }
-				tmax = Math.Min(tmax, t2);
-			}
-			dist = tmin; normal = default;
-			if (tmin > tmax || tmin < 0f) return false;
-			normal[axis] = d[axis] > 0f ? -1f : 1f;
-			return true;
-		}
 
 		public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.extents == b.extents;
 		public static bool operator !=(Bounds a, Bounds b) => !(a == b);

@@ -71,6 +71,7 @@ namespace UnityEngine
 			foreach (var ch in rt.children) ch._parent = rt;
 			if (old._parent is not null) old._parent.children[old._parent.children.IndexOf(old)] = rt;
 			comps[0] = _transform = rt;
+			old.destroyed = true;
 			return rt;
 		}
 

@@ -16,7 +16,6 @@ namespace UnityEngine
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) =>
 			new Matrix4x4(N.Matrix4x4.CreateScale(V(s)) * N.Matrix4x4.CreateFromQuaternion(new N.Quaternion(q.x, q.y, q.z, q.w)) * N.Matrix4x4.CreateTranslation(V(pos)));
 		public Matrix4x4 inverse => N.Matrix4x4.Invert(n, out var i) ? new Matrix4x4(i) : zero;
-		public Matrix4x4 transpose => new Matrix4x4(N.Matrix4x4.Transpose(n));
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) => new Matrix4x4(b.n * a.n);
 		public Vector3 MultiplyPoint3x4(Vector3 p) => V(N.Vector3.Transform(V(p), n));
 		public Vector3 MultiplyVector(Vector3 v) => V(N.Vector3.TransformNormal(V(v), n));

@@ -52,6 +52,7 @@ namespace UnityEngine
 				var copy = (Object)original.MemberwiseClone();
 				copy.id = ++nextId;
 				copy._name = original._name + "(Clone)";
+				SerializedFields.CopyFieldsInto(original, copy, new Dictionary<object, object>());
 				return copy;
 			}
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);

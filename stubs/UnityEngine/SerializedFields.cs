@@ -115,7 +115,7 @@ namespace UnityEngine
 			foreach (var ch in st.children) CloneNode(ch.go, t, map, pairs);
 			return g;
 		}
-		static void CopyFieldsInto(object src, object dst, Dictionary<object, object> map)
+		internal static void CopyFieldsInto(object src, object dst, Dictionary<object, object> map)
 		{
 			foreach (var f in CopyFields(src.GetType())) f.SetValue(dst, Copy(f.GetValue(src), map, 0));
 		}

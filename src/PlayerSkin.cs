@@ -1,0 +1,10 @@
+public enum PlayerSkin
+{
+	Default,
+	Explodonaut,
+	Robot,
+	Miner,
+	Ninja,
+	Pirate,
+	Random
+}

@@ -1,0 +1,14 @@
+public enum ThemeTypes
+{
+	Classic,
+	Ice,
+	Desert,
+	Jungle,
+	Lava,
+	Crystal,
+	Candy,
+	Ocean,
+	Space,
+	Neon,
+	Random
+}
