@@ -10,6 +10,7 @@ public static partial class Scene {
 
 	public static void Build(){
 		EngineLoop.Reset();
+		Random.InitState(0);
 		screenButtons.Clear();
 		root = new GameObject("Scene");
 		root.SetActive(false);

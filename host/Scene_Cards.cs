@@ -46,11 +46,12 @@ public static partial class Scene {
 		revive.inGameBlocker = Objs(revive.inGameCardsCanvas, "inGameBlocker", 3);
 		revive.inGameGlow = Kids<CanvasGroup>(revive.inGameCardsCanvas, "inGameGlow", 3);
 		Nest(revive, revive.root, revive.inGameCardsCanvas.gameObject);
+		FixSlot(revive.card);
 		revive.root.SetActive(false);
 
 		Panel_GiftPackAward gift = UI<Panel_GiftPackAward>("Panel_GiftPackAward", canvas);
 		Nest(gift, gift._root);
-		gift._canvas = gift._root.AddComponent<CanvasGroup>();
+		gift._canvas = Replace(gift._canvas, gift._root.AddComponent<CanvasGroup>());
 		gift.cardPosRects = Kids<RectTransform>(gift.cardsOffset, "cardPosRect", 12);
 		gift.giftCards = new UICardSlot[12];
 		for(int i = 0; i < 12; i++){
@@ -64,16 +65,17 @@ public static partial class Scene {
 		gift._root.SetActive(false);
 
 		Panel_CardInventory inv = UI<Panel_CardInventory>("Panel_CardInventory", canvas);
-		inv.cardSlotPrefab = Slot("UICardSlot", cardPrefabs.transform);
+		inv.cardSlotPrefab = Replace(inv.cardSlotPrefab, Slot("UICardSlot", cardPrefabs.transform));
+		inv.currentCard = Replace(inv.currentCard, null);
 		inv.forcedCardSelection = new UICardSlot[3];
 		GameObject forced = inv._rootForced;
 		inv._slotsRectForced = Kids<RectTransform>(forced.transform, "_slotsRectForced", 3);
 		for(int i = 0; i < 3; i++) inv.forcedCardSelection[i] = Slot("forcedCard" + i, inv._slotsRectForced[i]);
 		Nest(inv, inv._root, forced);
-		inv._rootRect = (RectTransform)inv._root.transform;
-		inv._rootRectForced = (RectTransform)forced.transform;
-		inv._canvas = inv._root.AddComponent<CanvasGroup>();
-		inv._canvasForced = forced.AddComponent<CanvasGroup>();
+		inv._rootRect = Replace(inv._rootRect, (RectTransform)inv._root.transform);
+		inv._rootRectForced = Replace(inv._rootRectForced, (RectTransform)forced.transform);
+		inv._canvas = Replace(inv._canvas, inv._root.AddComponent<CanvasGroup>());
+		inv._canvasForced = Replace(inv._canvasForced, forced.AddComponent<CanvasGroup>());
 		inv.cardSlotRoot.SetParent(inv.scrollingRect, false);
 		inv.cardSetHelpSlot.featuredCardSlots = SlotRow("featuredCard", inv.cardSetHelpSlot.transform, 3);
 		inv.cardSetHelpSlot.transform.SetParent(inv.cardSetsHelp.transform, false);
@@ -87,8 +89,8 @@ public static partial class Scene {
 		Panel_CardSets sets = UI<Panel_CardSets>("Panel_CardSets", canvas);
 		Nest(sets, sets._root);
 		sets.content.SetParent(sets._root.transform, false);
-		sets.cardSetPrefab = UI<UICardSet>("UICardSet", sets.content);
-		sets.cardSetPrefab._transform = (RectTransform)sets.cardSetPrefab.transform;
+		sets.cardSetPrefab = Replace(sets.cardSetPrefab, UI<UICardSet>("UICardSet", sets.content));
+		sets.cardSetPrefab._transform = Replace(sets.cardSetPrefab._transform, (RectTransform)sets.cardSetPrefab.transform);
 		sets.cardSetPrefab.slots = SlotRow("setCard", sets.cardSetPrefab.displayRoot.transform, 3);
 		sets.cardSetPrefab.gameObject.SetActive(false);
 		sets._root.SetActive(false);
@@ -103,30 +105,23 @@ public static partial class Scene {
 		featuredSet.featuredCardSlots = SlotRow("featuredCard", featuredSet.transform, 3);
 		UIShopWidget_WeekendSet weekend = UI<UIShopWidget_WeekendSet>("WeekendSet", c2);
 		weekend.cardSlots = SlotRow("weekendCard", weekend.weekendRoot.transform, 3);
-		shop.featuredWidget = featuredSet;
+		shop.featuredWidget = Replace(shop.featuredWidget, featuredSet);
 		shop.widgets = new UIShopWidget[]{
 			UI<UIShopWidget_FreeGift>("FreeGift", c2), featuredCards, featuredSet, UI<UIShopWidget_MediumPack>("MediumPack", c2),
 			UI<UIShopWidget_LargePack>("LargePack", c2), weekend, UI<UIShopWidget_AdWatchBonus>("AdWatchBonus", c2),
 			UI<UIShopWidget_TimeDoubler>("TimeDoubler", c2), UI<UIShopWidget_VIP>("VIP", c2)
 		};
 		foreach(UIShopWidget w in shop.widgets){
-			w.root = w.gameObject;
-			w._rectTransform = (RectTransform)w.transform;
+			w.root = Replace(w.root, w.gameObject);
+			w._rectTransform = Replace(w._rectTransform, (RectTransform)w.transform);
 			w._rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 200f);
 		}
 		((UIShopWidget_TimeDoubler)shop.widgets[7]).buyButton.item = IAPItem.TimeDoubler;
 		((UIShopWidget_VIP)shop.widgets[8]).buyButton.item = IAPItem.VIPPass;
 		shop._root.SetActive(false);
 		inv.cancelGoesBack = sets.cancelGoesBack = shop.cancelGoesBack = true;
-	}
-
-	static partial void WireCards(){
-		foreach(UICardSlot s in root.GetComponentsInChildren<UICardSlot>(true)) FixSlot(s);
-		FixSlot(Find<Panel_CardInventory>().cardSlotPrefab);
-		Find<Panel_CardInventory>().currentCard = null;
-		foreach(LocalizationLabel_Format l in cardPrefabs.GetComponentsInChildren<LocalizationLabel_Format>(true)) l.targetLabel.gameObject.name = l.gameObject.name;
-		foreach(Type t in new[]{ typeof(UICardSlotManager), typeof(Panel_CardRevive), typeof(Panel_GiftPackAward), typeof(Panel_CardInventory), typeof(Panel_CardSets), typeof(Panel_Shop) })
-			foreach(LocalizationLabel_Format l in ((Component)root.GetComponentInChildren(t, true)).GetComponentsInChildren<LocalizationLabel_Format>(true)) l.targetLabel.gameObject.name = l.gameObject.name;
+		foreach(Component panel in new Component[]{ bar, revive, gift, inv, sets, shop, inv.cardSlotPrefab })
+			foreach(LocalizationLabel_Format l in panel.GetComponentsInChildren<LocalizationLabel_Format>(true)) l.targetLabel.gameObject.name = l.gameObject.name;
 	}
 
 	static void LoadCardCatalogue(CardM cm){
@@ -200,9 +195,16 @@ public static partial class Scene {
 
 	// What the prefab held: the slot's own rect as _transform, no card yet.
 	static UICardSlot FixSlot(UICardSlot s){
-		s._transform = s.gameObject.AddComponent<RectTransform>();
+		s._transform = Replace(s._transform, s.gameObject.AddComponent<RectTransform>());
 		s.cachedCard = null;
 		return s;
+	}
+
+	// Points a field at the scene's real object, dropping the stand-in's filled-in placeholder.
+	static T Replace<T>(T placeholder, T real) where T : UnityEngine.Object {
+		GameObject g = placeholder as GameObject ?? (placeholder as Component)?.gameObject;
+		if(g != null && (real as GameObject ?? (real as Component)?.gameObject) != g) UnityEngine.Object.DestroyImmediate(g);
+		return real;
 	}
 
 	// Moves the panel's content (its filled-in children) under its root object, so closing the root hides it.

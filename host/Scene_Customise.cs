@@ -27,10 +27,10 @@ public static partial class Scene {
 		SkinPreview randomSkin = CustomisePrefab<SkinPreview>("SkinPreview_Random");
 		randomSkin.skinType = PlayerSkin.Random;
 		Panel_Customisation custom = Panel<Panel_Customisation>(canvas, p => p._root, true, p => p.previewRoot, p => p.mainGameLight);
-		custom.themePreviewPrefab = CustomisePrefab<ThemePreview>("ThemePreview");
-		custom.randomThemePreviewPrefab = CustomisePrefab<ThemePreview>("ThemePreview_Random");
+		custom.themePreviewPrefab = Swap(custom.themePreviewPrefab, CustomisePrefab<ThemePreview>("ThemePreview"));
+		custom.randomThemePreviewPrefab = Swap(custom.randomThemePreviewPrefab, CustomisePrefab<ThemePreview>("ThemePreview_Random"));
 		custom.randomThemePreviewPrefab.themeType = ThemeTypes.Random;
-		custom.randomSkinPrefab = randomSkin;
+		custom.randomSkinPrefab = Swap(custom.randomSkinPrefab, randomSkin);
 		custom.storeButton = Objs(custom._root.transform, "storeButton", 2);
 		custom.storeButtonIcon = Array.ConvertAll(custom.storeButton, b => UI<Image>("icon", b.transform));
 		custom.storeButtonGameIcon = Array.ConvertAll(custom.storeButton, b => UI<Image>("gameIcon", b.transform));
@@ -41,7 +41,7 @@ public static partial class Scene {
 
 		Panel_Events events = Panel<Panel_Events>(canvas, p => p._root, true, p => p.previewRoot, p => p.mainGameLight);
 		events.focusReason = ContainerFocusReason.Initial;
-		events.randomSkinPrefab = randomSkin;
+		events.randomSkinPrefab = Swap(events.randomSkinPrefab, randomSkin);
 		PreviewRoot(events.previewRoot, events.playerPreviewRoot);
 		Badge(events.currentSkinButton, "CURRENT SKIN");
 
@@ -58,29 +58,29 @@ public static partial class Scene {
 		dig.nameField.onEndEdit.AddListener(dig.OnEndEdit_BotName);
 		dig.buyNewButton.gameObject.SetActive(false);
 		DigBotDisplay display = CustomisePrefab<DigBotDisplay>("DigBotDisplay");
-		display._transform = display.transform;
+		display._transform = Swap(display._transform, display.transform);
 		display.cubeRenderers = new Renderer[]{ Child<MeshRenderer>(display.tileRoot, "cube0"), Child<MeshRenderer>(display.tileRoot, "cube1") };
-		dig.displayPrefab = display;
+		dig.displayPrefab = Swap(dig.displayPrefab, display);
 		Panel<Panel_Digbots_Upsell>(canvas, p => p._root, true);
 
 		Panel_Missions missions = Panel<Panel_Missions>(canvas, p => p._root, true);
 		UIMissionWidget widget = UI<UIMissionWidget>("UIMissionWidget", customisePrefabs.transform);
-		widget._rootTransform = (RectTransform)widget.transform;
+		widget._rootTransform = Swap(widget._rootTransform, (RectTransform)widget.transform);
 		widget._rootTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 100f);
 		widget.starsOn = Objs(widget, "starOn", 3);
 		widget.starsOff = Objs(widget, "starOff", 3);
-		missions.missionPrefab = widget;
+		missions.missionPrefab = Swap(missions.missionPrefab, widget);
 		UIMissionContainer container = UI<UIMissionContainer>("UIMissionContainer", customisePrefabs.transform);
-		container._transform = (RectTransform)container.transform;
-		missions.containerPrefab = container;
+		container._transform = Swap(container._transform, (RectTransform)container.transform);
+		missions.containerPrefab = Swap(missions.containerPrefab, container);
 
 		Panel<Panel_DoubleGems>(canvas, p => p.root, false);
 	}
 
 	// Labels and prices show under their own names on the screen.
 	static partial void WireCustomise(){
-		foreach(Type t in new[]{ typeof(Panel_Customisation), typeof(Panel_Events), typeof(Panel_Digbots), typeof(Panel_Digbots_Upsell), typeof(Panel_Missions), typeof(Panel_DoubleGems) }){
-			Component panel = root.GetComponentInChildren(t, true);
+		foreach(Type t in new[]{ typeof(Panel_Customisation), typeof(Panel_Events), typeof(Panel_Digbots), typeof(Panel_Digbots_Upsell), typeof(Panel_Missions), typeof(Panel_DoubleGems), typeof(Transform) }){
+			Component panel = t == typeof(Transform) ? customisePrefabs.transform : root.GetComponentInChildren(t, true);
 			foreach(LocalizationLabel_Format l in panel.GetComponentsInChildren<LocalizationLabel_Format>(true)) l.targetLabel.gameObject.name = l.gameObject.name;
 			foreach(UIKey_CoinButton b in panel.GetComponentsInChildren<UIKey_CoinButton>(true)) b.costText.gameObject.name = b.gameObject.name + "Cost";
 		}
@@ -98,6 +98,12 @@ public static partial class Scene {
 		GameObject go = new GameObject(name);
 		go.transform.SetParent(parent, false);
 		return go.AddComponent<T>();
+	}
+
+	// A real object for a field the stand-in filled with a placeholder child, which goes.
+	static T Swap<T>(T placeholder, T real) where T : Component {
+		UnityEngine.Object.DestroyImmediate(placeholder.gameObject);
+		return real;
 	}
 
 	static void Under(GameObject parent, params Component[] kids){

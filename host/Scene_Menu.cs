@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -9,8 +8,7 @@ using UnityEngine.UI;
 public static partial class Scene {
 	static partial void BuildMenu(){
 		Add<GM>("GM");
-		SM sm = Add<SM>("SM");
-		sm.clips = Clips(Enum.GetValues(typeof(SFXType)).Length);
+		Add<SM>("SM").clips = Clips(Enum.GetValues(typeof(SFXType)).Length);
 		Add<MusicM>("MusicM").stateClips = Clips(Enum.GetValues(typeof(MusicState)).Length);
 		Add<LocM>("LocM");
 		Add<SprocketInputModule>("EventSystem");
@@ -26,7 +24,7 @@ public static partial class Scene {
 		pre.tapToBegin.text = "SWIPE DOWN TO DIG";
 		pre.tapToBegin.transform.SetParent(pre.tapToBeginCanvas.transform, false);
 		pre.tapToBeginCanvas.transform.SetParent(pre.tapCanvasGroup.transform, false);
-		pre.spriteAnimator.lookSprites = new[]{ "Look0", "Look1", "Look2" }.Select(n => { Sprite sp = Sprite.Create(null, new Rect(0f, 0f, 64f, 64f), new Vector2(0.5f, 0.5f)); sp.name = n; return sp; }).ToArray();
+		pre.spriteAnimator.lookSprites = Enumerable.Range(0, 3).Select(i => Sprite.Create(null, new Rect(0f, 0f, 64f, 64f), new Vector2(0.5f, 0.5f))).ToArray();
 		Button tapToStart = pre.tapCanvasGroup.gameObject.AddComponent<Button>();
 		tapToStart.onClick.AddListener(pre.OnClickedStartGame);
 		screenButtons.Add(tapToStart);
@@ -90,6 +88,12 @@ public static partial class Scene {
 		arrows.buttonGoogle_Achievements.gameObject.name = "GoogleAchievements";
 		arrows.buttonGoogle_Leaderboards = arrows.buttons.First(b => b.type == ArrowButtonType.LeaderboardsGP);
 		arrows.canvas.SetCanvas(false);
+		Find<Panel_Settings>().buttonPrefab.text.gameObject.name = "row";
+		foreach(Type t in new[]{ typeof(Panel_Settings), typeof(Panel_NotificationRequest), typeof(Panel_ReplayKit), typeof(Panel_Stats), typeof(Panel_ConfirmPrompt), typeof(Panel_PracticePrompt), typeof(Panel_Tutorial) }){
+			Component panel = root.GetComponentInChildren(t, true);
+			foreach(LocalizationLabel_Format l in panel.GetComponentsInChildren<LocalizationLabel_Format>(true)) l.targetLabel.gameObject.name = l.gameObject.name;
+			foreach(LocalizationLabel l in panel.GetComponentsInChildren<LocalizationLabel>(true)) l.targetLabel.gameObject.name = l.gameObject.name;
+		}
 	}
 
 	// What the menu shows beyond its texts: the logo, the top panel's live buttons, the arrow menu's open buttons.

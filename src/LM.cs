@@ -470,7 +470,7 @@ public class LM : MonoBehaviour
 		bestDepthDisplay.value = best;
 		bestDepthDisplay._transform.position = DepthCalculationPoint + Vector3.down * best;
 		if (best > 0 && !practiceMode)
-			InGameHUD.inst.bestDepthMarker.Setup(bestDepthDisplay._transform, best.ToString(), "INGAME_BEST");
+			InGameHUD.inst.bestDepthMarker.Setup(bestDepthDisplay._transform, best.ToString(), "STATS_BEST_DEPTH");
 		SetNextLevelMarker((int)DepthCalculationPoint.y - (int)p.bestDepth - (p.levelCost - p.currentDepthTotal), p.level + 1);
 	}
 

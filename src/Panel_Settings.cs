@@ -10,7 +10,6 @@ public class Panel_Settings : UIContainer
 	public GameObject _root;
 	public CanvasGroup _mainCanvasGroup;
 	public UISettingsButton buttonPrefab;
-	public float buttonSpacing = 60f;
 
 	List<UISettingsButton> buttons = new List<UISettingsButton>();
 	List<SettingsButtonConfig> configs = new List<SettingsButtonConfig>();
@@ -31,7 +30,7 @@ public class Panel_Settings : UIContainer
 	{
 		configs.Add(new SettingsButtonConfig { keyCallback = key, clickCallback = click });
 		UISettingsButton button = Instantiate(buttonPrefab, buttonPrefab.transform.parent);
-		button._transform.anchoredPosition = new Vector2(0f, -buttons.Count * buttonSpacing);
+		button._transform.anchoredPosition = new Vector2(0f, -buttons.Count * 60f);
 		button.gameObject.SetActive(true);
 		buttons.Add(button);
 	}

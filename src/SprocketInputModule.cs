@@ -12,7 +12,7 @@ public class SprocketInputModule : MonoBehaviour
 	void Awake()
 	{
 		inst = this;
-		realTimeBlocker = 0f;
+		realTimeBlocker = UIKey.lastSubmitTime = 0f;
 		interfaceBinding = PlayerBindings.CreateWithDefaultBindings();
 	}
 

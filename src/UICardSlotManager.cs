@@ -54,7 +54,7 @@ public class UICardSlotManager : MonoBehaviour
         expiredCardsHeading.SetActive(false);
 
 		for (int i = 0; i < slots.Count; i++)
-			slots[i]._transform.gameObject.SetActive(false);
+			slots[i]._transform.gameObject.SetActive(GM.inst.currentSaveData.NumRuns > 1);
 	}
 
 	// Start is called before the first frame update

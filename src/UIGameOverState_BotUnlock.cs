@@ -28,7 +28,7 @@ public class UIGameOverState_BotUnlock : UIGameOverState {
             GM.inst.currentSaveData.metresTravelledOnCurrentBotLevel > DBM.inst.metreUnlockRequirements[GM.inst.
         currentSaveData.maxBotCount])
         {
-            GM.inst.currentSaveData.maxBotCount++;
+            GM.inst.currentSaveData.maxBotCount++; DBM.inst.AddNewDigBot();
 
             GM.inst.currentSaveData.metresTravelledOnCurrentBotLevel = 0;
 
