@@ -73,10 +73,13 @@ public static class Commands {
 	}
 
 	static bool AcceptsTap(Button button){
-		if(button == null || !button.gameObject.activeInHierarchy) return false;
-		for(Transform t = button.transform; t != null; t = t.parent){
+		return button != null && button.gameObject.activeInHierarchy && InGroups(button.transform, g => g.blocksRaycasts && g.interactable);
+	}
+
+	static bool InGroups(Transform t, Func<CanvasGroup, bool> accepts){
+		for(; t != null; t = t.parent){
 			CanvasGroup group = t.GetComponent<CanvasGroup>();
-			if(group != null && (!group.blocksRaycasts || !group.interactable)) return false;
+			if(group != null && !accepts(group)) return false;
 		}
 		return true;
 	}
@@ -89,6 +92,8 @@ public static class Commands {
 		Behaviour target = UnityEngine.Object.FindObjectsOfType(type).Cast<Behaviour>().FirstOrDefault(b => b.isActiveAndEnabled)
 			?? UnityEngine.Object.FindObjectsOfType(type).Cast<Behaviour>().FirstOrDefault();
 		if(target == null) return "no " + type.Name + " in the scene";
+		UIKey key;
+		if(Scene.keys.TryGetValue(string.Join(" ", new[]{name}.Concat(args)), out key) && (key.disabled || !key.gameObject.activeInHierarchy)) return "the key is disabled";
 		MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(m => m.Name == name.Substring(dot + 1) && m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.IsOptional));
 		if(method == null) return "no method " + name;
 		ParameterInfo[] parameters = method.GetParameters();
@@ -108,7 +113,7 @@ public static class Commands {
 		sb.AppendLine("panel: " + (UIContainer.currentContainer != null ? UIContainer.currentContainer.gameObject.name : "none"));
 		Scene.Describe(sb);
 		foreach(Text text in Scene.root.GetComponentsInChildren<Text>(false)){
-			if(!string.IsNullOrEmpty(text.text) && text.color.a > 0f) sb.AppendLine(text.gameObject.name + ": " + text.text.Replace("\n", " "));
+			if(!string.IsNullOrEmpty(text.text) && text.color.a > 0f && InGroups(text.transform, g => g.alpha > 0f)) sb.AppendLine(text.gameObject.name + ": " + text.text.Replace("\n", " "));
 		}
 		return sb.ToString().TrimEnd();
 	}

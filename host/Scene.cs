@@ -7,11 +7,13 @@ using UnityEngine.UI;
 public static partial class Scene {
 	public static GameObject root;
 	public static List<Button> screenButtons = new List<Button>();
+	public static Dictionary<string, UIKey> keys = new Dictionary<string, UIKey>();
 
 	public static void Build(){
 		EngineLoop.Reset();
 		Random.InitState(0);
 		screenButtons.Clear();
+		keys.Clear();
 		root = new GameObject("Scene");
 		root.SetActive(false);
 		BuildMenu();

@@ -38,6 +38,9 @@ public static partial class Scene {
 		bar.removeButtons = Objs(bar, "removeButtons", 3);
 		bar.glowSlots = Kids<Image>(bar, "glowSlots", 3);
 		for(int i = 0; i < 3; i++) bar.slots.Add(Slot("slot" + i, bar.cardSlotsRect[i]));
+		foreach(Component c in new Component[]{ bar.rechargeCostLabel, bar.rechargeCoinsKey, bar.rechargeAdKey, bar.rechardAdKeyLabel, bar.rechardTimerUI, bar.timeRect }) c.transform.SetParent(bar.canvasUpsell.transform, false);
+		bar.canvasUpsell.SetCanvasAll(false);
+		bar.coinDisplayRoot.SetActive(false);
 
 		Panel_CardRevive revive = UI<Panel_CardRevive>("Panel_CardRevive", canvas);
 		revive.inGameCards = new UICardSlot[3];
@@ -47,6 +50,8 @@ public static partial class Scene {
 		revive.inGameGlow = Kids<CanvasGroup>(revive.inGameCardsCanvas, "inGameGlow", 3);
 		Nest(revive, revive.root, revive.inGameCardsCanvas.gameObject);
 		FixSlot(revive.card);
+		revive.saveLifeTitle.transform.SetParent(revive.backCanvas.transform, false);
+		revive.saveLifeReason.transform.SetParent(revive.backCanvas.transform, false);
 		revive.root.SetActive(false);
 
 		Panel_GiftPackAward gift = UI<Panel_GiftPackAward>("Panel_GiftPackAward", canvas);

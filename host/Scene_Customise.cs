@@ -1,27 +1,25 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text.Json;
-using System.Text.Json.Serialization;
 using UnityEngine;
 using UnityEngine.UI;
 
 // The customise part of the scene (MM and DBM wake right after GM, before the panels that ask them): DBM (src/Data/DigBots.json), MM (src/Data/Missions.json), the customisation, event skins, digbot, upsell, mission and double-gems panels and their prefabs.
 public static partial class Scene {
 	static GameObject customisePrefabs;
+	class DigBotNames { public string[] botNames; public int[] metreUnlockRequirements; }
 
 	static partial void BuildCustomise(){
 		customisePrefabs = new GameObject("CustomisePrefabs");
 		customisePrefabs.SetActive(false);
-		JsonSerializerOptions json = new JsonSerializerOptions{ IncludeFields = true, Converters = { new JsonStringEnumConverter() } };
 		MM mm = Add<MM>("MM");
-		mm.missions = JsonSerializer.Deserialize<List<MissionDetails>>(CustomiseData("Missions.json"), json);
+		mm.missions = CustomiseData<List<MissionDetails>>("Missions.json");
 		DBM dbm = Add<DBM>("DBM");
 		mm.transform.SetSiblingIndex(1);
 		dbm.transform.SetSiblingIndex(2);
-		JsonElement bots = JsonDocument.Parse(CustomiseData("DigBots.json")).RootElement;
-		dbm.botNames = bots.GetProperty("botNames").Deserialize<string[]>();
-		dbm.metreUnlockRequirements = bots.GetProperty("metreUnlockRequirements").Deserialize<int[]>();
+		DigBotNames bots = CustomiseData<DigBotNames>("DigBots.json");
+		dbm.botNames = bots.botNames;
+		dbm.metreUnlockRequirements = bots.metreUnlockRequirements;
 		Transform canvas = Find<UICanvasController>().transform;
 
 		SkinPreview randomSkin = CustomisePrefab<SkinPreview>("SkinPreview_Random");
@@ -79,15 +77,14 @@ public static partial class Scene {
 
 	// Labels and prices show under their own names on the screen.
 	static partial void WireCustomise(){
-		foreach(Type t in new[]{ typeof(Panel_Customisation), typeof(Panel_Events), typeof(Panel_Digbots), typeof(Panel_Digbots_Upsell), typeof(Panel_Missions), typeof(Panel_DoubleGems), typeof(Transform) }){
-			Component panel = t == typeof(Transform) ? customisePrefabs.transform : root.GetComponentInChildren(t, true);
+		foreach(Component panel in new Component[]{ Find<Panel_Customisation>(), Find<Panel_Events>(), Find<Panel_Digbots>(), Find<Panel_Digbots_Upsell>(), Find<Panel_Missions>(), Find<Panel_DoubleGems>(), customisePrefabs.transform }){
 			foreach(LocalizationLabel_Format l in panel.GetComponentsInChildren<LocalizationLabel_Format>(true)) l.targetLabel.gameObject.name = l.gameObject.name;
 			foreach(UIKey_CoinButton b in panel.GetComponentsInChildren<UIKey_CoinButton>(true)) b.costText.gameObject.name = b.gameObject.name + "Cost";
 		}
 	}
 
-	static string CustomiseData(string file){
-		return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", file));
+	static T CustomiseData<T>(string file){
+		return TinyJSON.JSON.Load(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", file))).Make<T>();
 	}
 
 	static T CustomisePrefab<T>(string name) where T : Component {

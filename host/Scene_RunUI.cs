@@ -42,7 +42,7 @@ public static partial class Scene {
 		RectTransform gemIcon = (RectTransform)new GameObject("gemIcon", typeof(RectTransform)).transform;
 		gemIcon.SetParent(hud.transform, false);
 		Nest(hud, hud.canvas.gameObject);
-		hud.canvas.gameObject.SetActive(false);
+		hud.canvas.SetCanvas(false);
 
 		Panel_TextPopup popups = UI<Panel_TextPopup>("Panel_TextPopup", canvas);
 		popups.worldPositionGemIcon = gemIcon;
@@ -75,15 +75,19 @@ public static partial class Scene {
 			Widget<UIGameOverState_BannerAd>(gameOver, Panel_GameOver.GameOverState.BannerAdForCoins),
 			Widget<UIGameOverState_PracticeComplete>(gameOver, Panel_GameOver.GameOverState.PracticeComplete)
 		};
+		UnityEngine.Object.DestroyImmediate(gameOver.firstHelpLevels.gameObject);
+		UnityEngine.Object.DestroyImmediate(gameOver.firstHelpResources.gameObject);
 		gameOver.firstHelpLevels = gameOver.states[2];
 		gameOver.firstHelpResources = gameOver.states[3];
 		UIGameOverState_BeatScore score = (UIGameOverState_BeatScore)gameOver.states[0];
 		score.thisDepthRect = (RectTransform)score.thisDepth.transform;
-		RunPrune(score);
+		score.thisDepth.gameObject.name = "bestDepth";
 		UIGameOverState_BeatCash cash = (UIGameOverState_BeatCash)gameOver.states[1];
 		cash.thisDepthRect = (RectTransform)cash.thisDepth.transform;
-		RunPrune(cash);
-		RunPrune(gameOver);
+		cash.thisDepth.gameObject.name = "bestGems";
+		UIGameOverState_Level level = (UIGameOverState_Level)gameOver.states[2];
+		level.levelText.targetLabel.gameObject.name = "nextLevelText";
+		level.currentLevelText.targetLabel.gameObject.name = "levelReached";
 	}
 
 	static T Widget<T>(Panel_GameOver panel, Panel_GameOver.GameOverState state) where T : UIGameOverState {

@@ -59,7 +59,7 @@ public class Digger_BadGuy : Digger
 
 	public void OnPlayerMoveEnded(Vector3 playerPosition)
 	{
-		if (badGuyType != BadGuyType.Exploder || isDead || moving || !gameObject.activeInHierarchy)
+		if (badGuyType != BadGuyType.Exploder || isDead || moving)
 			return;
 
 		Vector3 d = playerPosition - _transform.position;

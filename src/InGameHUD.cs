@@ -24,7 +24,6 @@ public class InGameHUD : MonoBehaviour
 
 	public void Toggle(bool state, bool instant)
 	{
-		canvas.gameObject.SetActive(state);
 		canvas.SetCanvas(state, instant ? 0f : 0.5f);
 	}
 

@@ -81,7 +81,7 @@ public class LM : MonoBehaviour
 		kv.y = Mathf.Min(kv.y, y + killVolumeDistance);
 		killVolume._transform.position = kv;
 
-		if (spawnedChunks.Count > 1 && spawnedChunks[0].GetBottomOfChunk().y > kv.y)
+		if (spawnedChunks.Count > 1 && spawnedChunks[0].GetBottomOfChunk().y > kv.y + killVolumeDistance)
 		{
 			Chunk c = spawnedChunks[0];
 			spawnedChunks.RemoveAt(0);
@@ -387,6 +387,7 @@ public class LM : MonoBehaviour
 		yield return null;
 
 		CardM.inst.CalculateCardBonuses();
+		CM.inst.target = Digger_Player.PrimaryPlayer._transform;
 		if (!practiceMode)
 			Panel_CardRevive.inst.SetupInGameCards();
 		if (GM.inst.currentSaveData.seenSwipeMovementTutorial)

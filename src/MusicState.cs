@@ -1,5 +1,4 @@
 public enum MusicState
 {
-	Menu,
-	Game
+	Menu
 }

@@ -85,7 +85,7 @@ public class TM : MonoBehaviour
 
 	public Sprite GetCurrentThemeSprite()
 	{
-		return GM.inst.currentSaveData.shuffleTheme ? null : themeItems[currentIndex].themeSprite;
+		return themeItems[currentIndex].themeSprite;
 	}
 
 	public Digger_Player GetPlayer(PlayerSkin s)
