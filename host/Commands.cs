@@ -89,8 +89,7 @@ public static class Commands {
 		if(dot < 0) return "click Type.Method [args]";
 		Type type = typeof(UIContainer).Assembly.GetType(name.Substring(0, dot));
 		if(type == null) return "no type " + name.Substring(0, dot);
-		Behaviour target = UnityEngine.Object.FindObjectsOfType(type).Cast<Behaviour>().FirstOrDefault(b => b.isActiveAndEnabled)
-			?? UnityEngine.Object.FindObjectsOfType(type).Cast<Behaviour>().FirstOrDefault();
+		Behaviour target = UnityEngine.Object.FindObjectsOfType(type).Cast<Behaviour>().FirstOrDefault(b => b.isActiveAndEnabled);
 		if(target == null) return "no " + type.Name + " in the scene";
 		UIKey key;
 		if(Scene.keys.TryGetValue(string.Join(" ", new[]{name}.Concat(args)), out key) && (key.disabled || !key.gameObject.activeInHierarchy)) return "the key is disabled";
@@ -102,7 +101,12 @@ public static class Commands {
 			Type p = parameters[i].ParameterType;
 			values[i] = i >= args.Length ? parameters[i].DefaultValue : p.IsEnum ? Enum.Parse(p, args[i], true) : Convert.ChangeType(args[i], p, CultureInfo.InvariantCulture);
 		}
-		object result = method.Invoke(target, values);
+		object result;
+		try{
+			result = method.Invoke(target, values);
+		}catch(TargetInvocationException e){
+			return e.InnerException.ToString();
+		}
 		if(result is System.Collections.IEnumerator) ((MonoBehaviour)target).StartCoroutine((System.Collections.IEnumerator)result);
 		EngineLoop.Step();
 		return "";

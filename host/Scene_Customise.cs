@@ -59,7 +59,7 @@ public static partial class Scene {
 		display._transform = Swap(display._transform, display.transform);
 		display.cubeRenderers = new Renderer[]{ Child<MeshRenderer>(display.tileRoot, "cube0"), Child<MeshRenderer>(display.tileRoot, "cube1") };
 		dig.displayPrefab = Swap(dig.displayPrefab, display);
-		Panel<Panel_Digbots_Upsell>(canvas, p => p._root, true);
+		Panel_Digbots_Upsell upsell = Panel<Panel_Digbots_Upsell>(canvas, p => p._root, true);
 
 		Panel_Missions missions = Panel<Panel_Missions>(canvas, p => p._root, true);
 		UIMissionWidget widget = UI<UIMissionWidget>("UIMissionWidget", customisePrefabs.transform);
@@ -73,6 +73,16 @@ public static partial class Scene {
 		missions.containerPrefab = Swap(missions.containerPrefab, container);
 
 		Panel<Panel_DoubleGems>(canvas, p => p.root, false);
+
+		Keys(custom, ("OnClickedSelectTheme", custom.selectThemeButton), ("OnClickedSelectPlayer", custom.selectSkinButton), ("OnClickedBuyPlayer", custom.buySkinButton));
+		Keys(events, ("OnClickedSelectPlayer", events.selectSkinButton), ("OnClickedBuyPlayer", events.buySkinButton));
+		Keys(dig, ("OnClicked_UpgradeSpeed", dig.upgradeSpeedButton), ("OnClicked_UpgradeBucket", dig.upgradeBucketButton), ("OnClicked_EmptyBucket", dig.emptyBucketButton), ("OnClicked_ConvertGems", dig.cashOutButton));
+		Keys(upsell, ("OnClicked_WatchAd", upsell.adButton));
+	}
+
+	// The buttons a click goes through: it is refused while the button is hidden or disabled.
+	static void Keys(Component panel, params (string method, UIKey key)[] buttons){
+		foreach((string method, UIKey key) in buttons) keys[panel.GetType().Name + "." + method] = key;
 	}
 
 	// Labels and prices show under their own names on the screen.

@@ -78,9 +78,12 @@ public class GM : MonoBehaviour
 		SaveGame(true, true);
 	}
 
+	// The clock at launch, moved on by the frame loop's real time.
+	private DateTime launchTime = DateTime.Now;
+
 	public DateTime GetNowTime()
 	{
-		return DateTime.Now;
+		return launchTime.AddSeconds(Time.realtimeSinceStartup);
 	}
 
 	public bool IsWeekend()

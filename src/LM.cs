@@ -81,7 +81,7 @@ public class LM : MonoBehaviour
 		kv.y = Mathf.Min(kv.y, y + killVolumeDistance);
 		killVolume._transform.position = kv;
 
-		if (spawnedChunks.Count > 1 && spawnedChunks[0].GetBottomOfChunk().y > kv.y + killVolumeDistance)
+		if (spawnedChunks.Count > 1 && spawnedChunks[0].GetBottomOfChunk().y > y + 15f)
 		{
 			Chunk c = spawnedChunks[0];
 			spawnedChunks.RemoveAt(0);

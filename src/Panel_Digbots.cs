@@ -349,7 +349,7 @@ public class Panel_Digbots : UIContainer
 
                     var uncompressedResult = ZipHelper.UncompressString(syncSendString);
 
-                    var syncSave = JSON.Load(uncompressedResult).Make<DigBotData>(); if (syncSave.botName != newName) throw new System.FormatException();
+                    var syncSave = JSON.Load(uncompressedResult).Make<DigBotData>();
                 }
                 catch
                 {

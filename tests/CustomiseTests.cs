@@ -58,10 +58,11 @@ public class CustomiseTests
 		string screen = Do("click Panel_PreGame.OnClickedCustomise", "click Panel_Customisation.CycleDirectionSkin 2");
 		Assert.Contains("playerNameText: Robot", screen);
 		Assert.DoesNotContain("buySkinButton", Buttons(screen));
-		Do("click Panel_Customisation.OnClickedBuyPlayer");
+		Assert.Equal("the key is disabled", Commands.Execute("click Panel_Customisation.OnClickedBuyPlayer"));
+		Panel_Customisation.inst.OnClickedBuyPlayer();
 		Assert.False(Save.DoesOwnSkin(PlayerSkin.Robot));
 		Save.AddCoins(60);
-		Assert.Contains("CURRENT SKIN", Do("click Panel_Customisation.OnClickedBuyPlayer"));
+		Assert.Contains("CURRENT SKIN", Do("wait 0.1", "click Panel_Customisation.OnClickedBuyPlayer"));
 		Assert.Equal(20, Save.coins);
 		Assert.Equal(PlayerSkin.Robot, Digger_Player.PrimaryPlayer.skinType);
 		Assert.Contains("playerNameText: RANDOM", Do("click Panel_Customisation.CycleDirectionSkin 10", "click Panel_Customisation.OnClickedSelectPlayer"));

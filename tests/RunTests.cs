@@ -40,12 +40,13 @@ public class RunTests
 		Save.currentDepthTotal = 98;
 		Do("tap", "wait 1");
 		Assert.Equal(LevelState.Playing, LM.inst.currentState);
-		Do("swipe down", "wait 4", "key left", "wait 1");
-		Assert.True(Player.bestDepth >= 4);
-		Assert.True(Player.cashEarned + Player.cashQueue.Sum() >= 5);
+		Do("key down", "wait 1", "key down", "wait 1", "key left", "wait 1");
+		Assert.Equal(new Vector3(-1f, -1f, 0f), Player.transform.position);
+		Assert.Equal(5, Player.cashEarned + Player.cashQueue.Sum());
 		Assert.Equal(1, Player.level);
 		Assert.Equal(125, LM.inst.levelCost);
-		Assert.True(Player.transform.position.x < 0f);
+		Do("swipe down", "wait 3");
+		Assert.True(Player.bestDepth >= 4);
 		string screen = Commands.Execute("screen");
 		Assert.Contains("run: Playing depth " + Player.bestDepth + "m", screen);
 		Assert.Contains("@", screen);

@@ -22,7 +22,7 @@ namespace TinyJSON
 		{
 			IncludeFields = true,
 			NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals,
-			Converters = { new JsonStringEnumConverter() },
+			Converters = { new JsonStringEnumConverter(), new ExactString() },
 			TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { Shape } },
 		};
 
@@ -56,6 +56,16 @@ namespace TinyJSON
 		public static string Dump(object data) => data == null ? "null" : JsonSerializer.Serialize(data, data.GetType(), options);
 
 		public static Variant Load(string json) => new Variant(JsonNode.Parse(json));
+	}
+
+	// Text that JSON can't hold exactly (broken UTF-16) is refused rather than saved altered.
+	sealed class ExactString : JsonConverter<string>
+	{
+		static readonly System.Text.UTF8Encoding strict = new System.Text.UTF8Encoding(false, true);
+		public override string Read(ref Utf8JsonReader r, Type t, JsonSerializerOptions o) => r.GetString();
+		public override void Write(Utf8JsonWriter w, string v, JsonSerializerOptions o) { strict.GetByteCount(v); w.WriteStringValue(v); }
+		public override string ReadAsPropertyName(ref Utf8JsonReader r, Type t, JsonSerializerOptions o) => r.GetString();
+		public override void WriteAsPropertyName(Utf8JsonWriter w, string v, JsonSerializerOptions o) { strict.GetByteCount(v); w.WritePropertyName(v); }
 	}
 
 	public class Variant
