@@ -20,15 +20,13 @@ public static partial class Scene {
 		public List<int> cards;
 	}
 
-	static GameObject cardPrefabs;
-
 	static partial void BuildCards(){
 		CardM cm = Add<CardM>("CardM");
 		LoadCardCatalogue(cm);
 		Add<AdManager>("AdManager");
 		Add<Purchaser>("Purchaser");
-		cardPrefabs = new GameObject("CardPrefabs");
-		cardPrefabs.SetActive(false);
+		GameObject prefabs = new GameObject("CardPrefabs");
+		prefabs.SetActive(false);
 		Transform canvas = Find<UICanvasController>().transform;
 
 		UICardSlotManager bar = UI<UICardSlotManager>("UICardSlotManager", canvas);
@@ -70,7 +68,7 @@ public static partial class Scene {
 		gift._root.SetActive(false);
 
 		Panel_CardInventory inv = UI<Panel_CardInventory>("Panel_CardInventory", canvas);
-		inv.cardSlotPrefab = Replace(inv.cardSlotPrefab, Slot("UICardSlot", cardPrefabs.transform));
+		inv.cardSlotPrefab = Replace(inv.cardSlotPrefab, Slot("UICardSlot", prefabs.transform));
 		inv.currentCard = Replace(inv.currentCard, null);
 		inv.forcedCardSelection = new UICardSlot[3];
 		GameObject forced = inv._rootForced;
@@ -96,33 +94,47 @@ public static partial class Scene {
 		sets.content.SetParent(sets._root.transform, false);
 		sets.cardSetPrefab = Replace(sets.cardSetPrefab, UI<UICardSet>("UICardSet", sets.content));
 		sets.cardSetPrefab._transform = Replace(sets.cardSetPrefab._transform, (RectTransform)sets.cardSetPrefab.transform);
+		Nest(sets.cardSetPrefab, sets.cardSetPrefab.displayRoot, sets.cardSetPrefab.hiddenRoot, sets.cardSetPrefab.canvas.gameObject);
 		sets.cardSetPrefab.slots = SlotRow("setCard", sets.cardSetPrefab.displayRoot.transform, 3);
 		sets.cardSetPrefab.gameObject.SetActive(false);
 		sets._root.SetActive(false);
 
 		Panel_Shop shop = UI<Panel_Shop>("Panel_Shop", canvas);
 		Nest(shop, shop._root);
-		Transform c2 = shop.content;
-		UIShopWidget_FeaturedCard featuredCards = UI<UIShopWidget_FeaturedCard>("FeaturedCards", c2);
+		UIShopWidget_FreeGift freeGift = UI<UIShopWidget_FreeGift>("FreeGift", shop.content);
+		UIShopWidget_FeaturedCard featuredCards = UI<UIShopWidget_FeaturedCard>("FeaturedCards", shop.content);
 		featuredCards.dailyCardSlots = SlotRow("dailyCard", featuredCards.transform, 2);
 		featuredCards.dailyCardKeys = Kids<UIKey_CoinButton>(featuredCards, "dailyCardKey", 2);
-		UIShopWidget_FeaturedSet featuredSet = UI<UIShopWidget_FeaturedSet>("FeaturedSet", c2);
+		UIShopWidget_FeaturedSet featuredSet = UI<UIShopWidget_FeaturedSet>("FeaturedSet", shop.content);
 		featuredSet.featuredCardSlots = SlotRow("featuredCard", featuredSet.transform, 3);
-		UIShopWidget_WeekendSet weekend = UI<UIShopWidget_WeekendSet>("WeekendSet", c2);
+		UIShopWidget_MediumPack medium = UI<UIShopWidget_MediumPack>("MediumPack", shop.content);
+		UIShopWidget_LargePack large = UI<UIShopWidget_LargePack>("LargePack", shop.content);
+		UIShopWidget_WeekendSet weekend = UI<UIShopWidget_WeekendSet>("WeekendSet", shop.content);
 		weekend.cardSlots = SlotRow("weekendCard", weekend.weekendRoot.transform, 3);
+		foreach(Component c in new Component[]{ weekend.button, weekend.adButton }) c.transform.SetParent(weekend.weekendRoot.transform, false);
+		UIShopWidget_AdWatchBonus gems = UI<UIShopWidget_AdWatchBonus>("AdWatchBonus", shop.content);
+		UIShopWidget_TimeDoubler doubler = UI<UIShopWidget_TimeDoubler>("TimeDoubler", shop.content);
+		doubler.buyButton.item = IAPItem.TimeDoubler;
+		UIShopWidget_VIP vip = UI<UIShopWidget_VIP>("VIP", shop.content);
+		vip.buyButton.item = IAPItem.VIPPass;
 		shop.featuredWidget = Replace(shop.featuredWidget, featuredSet);
-		shop.widgets = new UIShopWidget[]{
-			UI<UIShopWidget_FreeGift>("FreeGift", c2), featuredCards, featuredSet, UI<UIShopWidget_MediumPack>("MediumPack", c2),
-			UI<UIShopWidget_LargePack>("LargePack", c2), weekend, UI<UIShopWidget_AdWatchBonus>("AdWatchBonus", c2),
-			UI<UIShopWidget_TimeDoubler>("TimeDoubler", c2), UI<UIShopWidget_VIP>("VIP", c2)
-		};
+		shop.widgets = new UIShopWidget[]{ freeGift, featuredCards, featuredSet, medium, large, weekend, gems, doubler, vip };
 		foreach(UIShopWidget w in shop.widgets){
 			w.root = Replace(w.root, w.gameObject);
 			w._rectTransform = Replace(w._rectTransform, (RectTransform)w.transform);
 			w._rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 200f);
 		}
-		((UIShopWidget_TimeDoubler)shop.widgets[7]).buyButton.item = IAPItem.TimeDoubler;
-		((UIShopWidget_VIP)shop.widgets[8]).buyButton.item = IAPItem.VIPPass;
+		Keys(freeGift, ("OnClickedGift_Small", freeGift.freeGiftKey));
+		Keys(featuredCards, ("OnClicked_DailyCard 0", featuredCards.dailyCardKeys[0]), ("OnClicked_DailyCard 1", featuredCards.dailyCardKeys[1]));
+		Keys(featuredSet, ("OnClicked_FeaturedSet", featuredSet.featuredSetKey));
+		Keys(medium, ("OnClickedGift_MediumCoins", medium.mediumPackCoinKey), ("OnClickedGift_MediumAd", medium.adKey));
+		Keys(large, ("OnClickedGift_LargeCoins", large.largePackCoinKey));
+		Keys(weekend, ("OnClickedBuy", weekend.button), ("OnClickedWatchAd", weekend.adButton));
+		Keys(gems, ("OnClicked_WatchAd", gems.watchAdButton));
+		Keys(doubler, ("OnClicked_Purchase", doubler.buyButton));
+		Keys(vip, ("OnClicked_Purchase", vip.buyButton));
+		Keys(bar, ("OnClicked_Upsell_Coins", bar.rechargeCoinsKey), ("OnClicked_Upsell_Ad", bar.rechargeAdKey));
+		Keys(inv, ("OnClicked_Filter", inv.filterKey), ("OnClicked_CycleFamily -1", inv.familyCycleLeftRoot), ("OnClicked_CycleFamily 1", inv.familyCycleRightRoot));
 		shop._root.SetActive(false);
 		inv.cancelGoesBack = sets.cancelGoesBack = shop.cancelGoesBack = true;
 		foreach(Component panel in new Component[]{ bar, revive, gift, inv, sets, shop, inv.cardSlotPrefab })
