@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
@@ -47,13 +48,36 @@ public static partial class Scene {
 		DescribeRun(sb);
 	}
 
-	public static T Add<T>(string name, Transform parent = null) where T : Component {
-		GameObject go = new GameObject(name);
+	// A new object under parent (the scene's root by default) with component T (or its own Transform); rect gives it a RectTransform.
+	public static T Add<T>(string name, Transform parent = null, bool rect = false) where T : Component {
+		GameObject go = rect ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
 		go.transform.SetParent(parent != null ? parent : root.transform, false);
-		return go.AddComponent<T>();
+		return go.GetComponent<T>() ?? go.AddComponent<T>();
+	}
+
+	// A UI object with a RectTransform under parent, with component T.
+	static T UI<T>(string name, Transform parent) where T : Component {
+		return Add<T>(name, parent, true);
 	}
 
 	public static T Find<T>() where T : Component {
 		return root.GetComponentInChildren<T>(true);
+	}
+
+	// Points a field at the scene's real object, dropping the placeholder child the serialised-field filling made for it (kept when real is that very object).
+	static T Replace<T>(T placeholder, T real) where T : UnityEngine.Object {
+		GameObject g = placeholder as GameObject ?? (placeholder as Component)?.gameObject;
+		if(g != null && (real as GameObject ?? (real as Component)?.gameObject) != g) UnityEngine.Object.DestroyImmediate(g);
+		return real;
+	}
+
+	// The buttons a click goes through: it is refused while the button is hidden or disabled.
+	static void Keys(Component panel, params (string method, UIKey key)[] buttons){
+		foreach((string method, UIKey key) in buttons) keys[panel.GetType().Name + "." + method] = key;
+	}
+
+	// A file of src/Data (copied next to the build), read with TinyJSON.
+	static T Data<T>(string file){
+		return TinyJSON.JSON.Load(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Data", file))).Make<T>();
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.UI;
@@ -142,7 +141,7 @@ public static partial class Scene {
 	}
 
 	static void LoadCardCatalogue(CardM cm){
-		CardCatalogue cat = TinyJSON.JSON.Load(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "Cards.json"))).Make<CardCatalogue>();
+		CardCatalogue cat = Data<CardCatalogue>("Cards.json");
 		var make = typeof(TinyJSON.Variant).GetMethod("Make");
 		cm.availableCards.Clear();
 		foreach(JsonObject o in cat.cards){
@@ -183,13 +182,6 @@ public static partial class Scene {
 		}
 	}
 
-	// A UI object with a RectTransform under parent, with component T.
-	static T UI<T>(string name, Transform parent) where T : Component {
-		GameObject go = new GameObject(name, typeof(RectTransform));
-		go.transform.SetParent(parent, false);
-		return go.AddComponent<T>();
-	}
-
 	static T[] Kids<T>(Component owner, string name, int n) where T : Component {
 		T[] kids = new T[n];
 		for(int i = 0; i < n; i++) kids[i] = UI<T>(name + i, owner.transform);
@@ -215,13 +207,6 @@ public static partial class Scene {
 		s._transform = Replace(s._transform, s.gameObject.AddComponent<RectTransform>());
 		s.cachedCard = null;
 		return s;
-	}
-
-	// Points a field at the scene's real object, dropping the stand-in's filled-in placeholder.
-	static T Replace<T>(T placeholder, T real) where T : UnityEngine.Object {
-		GameObject g = placeholder as GameObject ?? (placeholder as Component)?.gameObject;
-		if(g != null && (real as GameObject ?? (real as Component)?.gameObject) != g) UnityEngine.Object.DestroyImmediate(g);
-		return real;
 	}
 
 	// Moves the panel's content (its filled-in children) under its root object, so closing the root hides it.

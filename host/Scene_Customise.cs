@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -13,11 +12,11 @@ public static partial class Scene {
 		customisePrefabs = new GameObject("CustomisePrefabs");
 		customisePrefabs.SetActive(false);
 		MM mm = Add<MM>("MM");
-		mm.missions = CustomiseData<List<MissionDetails>>("Missions.json");
+		mm.missions = Data<List<MissionDetails>>("Missions.json");
 		DBM dbm = Add<DBM>("DBM");
 		mm.transform.SetSiblingIndex(1);
 		dbm.transform.SetSiblingIndex(2);
-		DigBotNames bots = CustomiseData<DigBotNames>("DigBots.json");
+		DigBotNames bots = Data<DigBotNames>("DigBots.json");
 		dbm.botNames = bots.botNames;
 		dbm.metreUnlockRequirements = bots.metreUnlockRequirements;
 		Transform canvas = Find<UICanvasController>().transform;
@@ -25,10 +24,10 @@ public static partial class Scene {
 		SkinPreview randomSkin = CustomisePrefab<SkinPreview>("SkinPreview_Random");
 		randomSkin.skinType = PlayerSkin.Random;
 		Panel_Customisation custom = Panel<Panel_Customisation>(canvas, p => p._root, true, p => p.previewRoot, p => p.mainGameLight);
-		custom.themePreviewPrefab = Swap(custom.themePreviewPrefab, CustomisePrefab<ThemePreview>("ThemePreview"));
-		custom.randomThemePreviewPrefab = Swap(custom.randomThemePreviewPrefab, CustomisePrefab<ThemePreview>("ThemePreview_Random"));
+		custom.themePreviewPrefab = Replace(custom.themePreviewPrefab, CustomisePrefab<ThemePreview>("ThemePreview"));
+		custom.randomThemePreviewPrefab = Replace(custom.randomThemePreviewPrefab, CustomisePrefab<ThemePreview>("ThemePreview_Random"));
 		custom.randomThemePreviewPrefab.themeType = ThemeTypes.Random;
-		custom.randomSkinPrefab = Swap(custom.randomSkinPrefab, randomSkin);
+		custom.randomSkinPrefab = Replace(custom.randomSkinPrefab, randomSkin);
 		custom.storeButton = Objs(custom._root.transform, "storeButton", 2);
 		custom.storeButtonIcon = Array.ConvertAll(custom.storeButton, b => UI<Image>("icon", b.transform));
 		custom.storeButtonGameIcon = Array.ConvertAll(custom.storeButton, b => UI<Image>("gameIcon", b.transform));
@@ -39,7 +38,7 @@ public static partial class Scene {
 
 		Panel_Events events = Panel<Panel_Events>(canvas, p => p._root, true, p => p.previewRoot, p => p.mainGameLight);
 		events.focusReason = ContainerFocusReason.Initial;
-		events.randomSkinPrefab = Swap(events.randomSkinPrefab, randomSkin);
+		events.randomSkinPrefab = Replace(events.randomSkinPrefab, randomSkin);
 		PreviewRoot(events.previewRoot, events.playerPreviewRoot);
 		Badge(events.currentSkinButton, "CURRENT SKIN");
 
@@ -56,21 +55,21 @@ public static partial class Scene {
 		dig.nameField.onEndEdit.AddListener(dig.OnEndEdit_BotName);
 		dig.buyNewButton.gameObject.SetActive(false);
 		DigBotDisplay display = CustomisePrefab<DigBotDisplay>("DigBotDisplay");
-		display._transform = Swap(display._transform, display.transform);
-		display.cubeRenderers = new Renderer[]{ Child<MeshRenderer>(display.tileRoot, "cube0"), Child<MeshRenderer>(display.tileRoot, "cube1") };
-		dig.displayPrefab = Swap(dig.displayPrefab, display);
+		display._transform = Replace(display._transform, display.transform);
+		display.cubeRenderers = new Renderer[]{ Add<MeshRenderer>("cube0", display.tileRoot), Add<MeshRenderer>("cube1", display.tileRoot) };
+		dig.displayPrefab = Replace(dig.displayPrefab, display);
 		Panel_Digbots_Upsell upsell = Panel<Panel_Digbots_Upsell>(canvas, p => p._root, true);
 
 		Panel_Missions missions = Panel<Panel_Missions>(canvas, p => p._root, true);
 		UIMissionWidget widget = UI<UIMissionWidget>("UIMissionWidget", customisePrefabs.transform);
-		widget._rootTransform = Swap(widget._rootTransform, (RectTransform)widget.transform);
+		widget._rootTransform = Replace(widget._rootTransform, (RectTransform)widget.transform);
 		widget._rootTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 100f);
 		widget.starsOn = Objs(widget, "starOn", 3);
 		widget.starsOff = Objs(widget, "starOff", 3);
-		missions.missionPrefab = Swap(missions.missionPrefab, widget);
+		missions.missionPrefab = Replace(missions.missionPrefab, widget);
 		UIMissionContainer container = UI<UIMissionContainer>("UIMissionContainer", customisePrefabs.transform);
-		container._transform = Swap(container._transform, (RectTransform)container.transform);
-		missions.containerPrefab = Swap(missions.containerPrefab, container);
+		container._transform = Replace(container._transform, (RectTransform)container.transform);
+		missions.containerPrefab = Replace(missions.containerPrefab, container);
 
 		Panel<Panel_DoubleGems>(canvas, p => p.root, false);
 
@@ -78,11 +77,6 @@ public static partial class Scene {
 		Keys(events, ("OnClickedSelectPlayer", events.selectSkinButton), ("OnClickedBuyPlayer", events.buySkinButton));
 		Keys(dig, ("OnClicked_UpgradeSpeed", dig.upgradeSpeedButton), ("OnClicked_UpgradeBucket", dig.upgradeBucketButton), ("OnClicked_EmptyBucket", dig.emptyBucketButton), ("OnClicked_ConvertGems", dig.cashOutButton));
 		Keys(upsell, ("OnClicked_WatchAd", upsell.adButton));
-	}
-
-	// The buttons a click goes through: it is refused while the button is hidden or disabled.
-	static void Keys(Component panel, params (string method, UIKey key)[] buttons){
-		foreach((string method, UIKey key) in buttons) keys[panel.GetType().Name + "." + method] = key;
 	}
 
 	// Labels and prices show under their own names on the screen.
@@ -93,24 +87,8 @@ public static partial class Scene {
 		}
 	}
 
-	static T CustomiseData<T>(string file){
-		return TinyJSON.JSON.Load(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", file))).Make<T>();
-	}
-
 	static T CustomisePrefab<T>(string name) where T : Component {
-		return Child<T>(customisePrefabs.transform, name);
-	}
-
-	static T Child<T>(Transform parent, string name) where T : Component {
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		return go.AddComponent<T>();
-	}
-
-	// A real object for a field the stand-in filled with a placeholder child, which goes.
-	static T Swap<T>(T placeholder, T real) where T : Component {
-		UnityEngine.Object.DestroyImmediate(placeholder.gameObject);
-		return real;
+		return Add<T>(name, customisePrefabs.transform);
 	}
 
 	static void Under(GameObject parent, params Component[] kids){

@@ -25,15 +25,16 @@ public static partial class Scene {
 		lm.killVolume = Add<KillVolume>("KillVolume", lm.poolRoot);
 		lm.nextLevelDisplay = Add<DepthMarker>("NextLevelMarker", lm.poolRoot);
 		lm.bestDepthDisplay = Add<DepthMarker>("BestDepthMarker", lm.poolRoot);
-		foreach(Component c in new Component[]{ lm.killVolume, lm.nextLevelDisplay, lm.bestDepthDisplay }) RunOwn(c, "_transform", c.transform);
+		lm.killVolume._transform = Replace(lm.killVolume._transform, lm.killVolume.transform);
+		foreach(DepthMarker m in new[]{ lm.nextLevelDisplay, lm.bestDepthDisplay }) m._transform = Replace(m._transform, m.transform);
 
 		ParticleKill dust = RunPrefab<ParticleKill>("Dust");
 		lm.explosionEffect = RunPrefab<ParticleKill>("Explosion");
 		ParticleKill_Player playerDeath = RunPrefab<ParticleKill_Player>("PlayerDeathEffect");
-		playerDeath.colouredSystems = new[]{ RunKid<ParticleSystem>(playerDeath, "Sparks0"), RunKid<ParticleSystem>(playerDeath, "Sparks1"), RunKid<ParticleSystem>(playerDeath, "Sparks2") };
+		playerDeath.colouredSystems = new[]{ Add<ParticleSystem>("Sparks0", playerDeath.transform), Add<ParticleSystem>("Sparks1", playerDeath.transform), Add<ParticleSystem>("Sparks2", playerDeath.transform) };
 
-		lm.backgroundTilePrefab = RunPrefab<BackgroundTile>("BackgroundTile", RunBackgroundLayer);
-		RunOwn(lm.backgroundTilePrefab, "_collider", lm.backgroundTilePrefab.gameObject.AddComponent<BoxCollider>());
+		BackgroundTile background = lm.backgroundTilePrefab = RunPrefab<BackgroundTile>("BackgroundTile", RunBackgroundLayer);
+		background._collider = Replace(background._collider, background.gameObject.AddComponent<BoxCollider>());
 
 		lm.tilePrefabs = new Tile[(int)TileType.Laser + 1];
 		RunTile<Tile_Destructible>(lm, TileType.Destructible, 0, dust).hitsRequired = 3;
@@ -56,13 +57,13 @@ public static partial class Scene {
 		lm.badGuyPrefabs[1].badGuyType = BadGuyType.HorizontalTunneller;
 
 		CaveInRock rock = RunPrefab<CaveInRock>("CaveInRock", RunRockLayer);
-		RunOwn(rock, "_transform", rock.transform);
+		rock._transform = Replace(rock._transform, rock.transform);
 		BoxCollider rockBox = rock.gameObject.AddComponent<BoxCollider>();
 		rockBox.isTrigger = true;
 		rockBox.size = new Vector3(0.9f, 0.9f, 1f);
 		rock.tileMask = 1 << RunTileLayer;
-		rock.meshes = new[]{ RunKid<Transform>(rock, "Mesh") };
-		rock.particles = new[]{ RunKid<ParticleSystem>(rock, "Dust") };
+		rock.meshes = new[]{ Add<Transform>("Mesh", rock.transform) };
+		rock.particles = new[]{ Add<ParticleSystem>("Dust", rock.transform) };
 		rock.particlesT = new[]{ rock.particles[0].transform };
 		lm.caveInRockPrefab = rock;
 
@@ -127,25 +128,12 @@ public static partial class Scene {
 
 	// ---- prefabs (children of an inactive holder, as assets are) ----
 	static T RunPrefab<T>(string name, int layer = 0) where T : Component {
-		GameObject go = new GameObject(name);
-		go.layer = layer;
-		go.transform.SetParent(runPrefabs.transform, false);
-		return go.AddComponent<T>();
+		T c = Add<T>(name, runPrefabs.transform);
+		c.gameObject.layer = layer;
+		return c;
 	}
 
-	static T RunKid<T>(Component owner, string name) where T : Component {
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(owner.transform, false);
-		return typeof(T) == typeof(Transform) ? (T)(Component)go.transform : go.AddComponent<T>();
-	}
-
-	// Points a field at another object and drops the child the field-filling made for it.
-	static void RunOwn(Component c, string field, object value){
-		c.GetType().GetField(field).SetValue(c, value);
-		RunPrune(c);
-	}
-
-	// Drops the children named after the component's fields that no field points at any more.
+	// Replace for many fields at once: drops the children named after the component's fields that no field points at any more.
 	static void RunPrune(Component c){
 		foreach(FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)){
 			Transform child = c.transform.Find(f.Name);
@@ -216,7 +204,7 @@ public static partial class Scene {
 			}
 			else if(w[0] == "+") grids.Add(new List<string>());
 			else if(w[0] == "trigger"){
-				PlayerTrigger trigger = RunKid<PlayerTrigger>(chunk._root, "Trigger_" + w[1] + "_" + w[2]);
+				PlayerTrigger trigger = Add<PlayerTrigger>("Trigger_" + w[1] + "_" + w[2], chunk._root.transform);
 				trigger.transform.localPosition = new Vector3(int.Parse(w[1]), int.Parse(w[2]), 0f);
 				trigger.gameObject.layer = RunTriggerLayer;
 				BoxCollider box = trigger.gameObject.AddComponent<BoxCollider>();
@@ -224,9 +212,8 @@ public static partial class Scene {
 				box.size = Vector3.one * 0.2f;
 				trigger.inputRestriction = Enum.Parse<Digger_Player.InputRestriction>(w[3]);
 				trigger.requiredMoveDirection = Enum.Parse<DiggerMoveDirection>(w[4]);
-				trigger.chunk = chunk;
+				trigger.chunk = Replace(trigger.chunk, chunk);
 				trigger.calls = w.Length > 5 ? w[5].Split(',') : new string[0];
-				RunPrune(trigger);
 			}
 			else grids[grids.Count - 1].Add(line);
 		}

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
-using System.Text.Json;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -20,8 +18,7 @@ public static partial class Scene {
 		runUIPrefabs.SetActive(false);
 
 		TM tm = Add<TM>("TM");
-		JsonSerializerOptions options = new JsonSerializerOptions{ IncludeFields = true };
-		foreach(ThemeEntry e in JsonSerializer.Deserialize<List<ThemeEntry>>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "Themes.json")), options))
+		foreach(ThemeEntry e in Data<List<ThemeEntry>>("Themes.json"))
 			tm.themeItems.Add(new TM.ThemeItem{ theme = Theme(e), themeSprite = Sprite.Create(null, new Rect(0f, 0f, 128f, 128f), new Vector2(0.5f, 0.5f)) });
 		tm.themeItemsV1 = tm.themeItems;
 		tm.themeInvincibleJoins = Meshes("Invincible_Join", 256);
@@ -35,28 +32,23 @@ public static partial class Scene {
 		Transform canvas = Find<UICanvasController>().transform;
 		InGameHUD hud = UI<InGameHUD>("InGameHUD", canvas);
 		hud.levelTextFormat.targetLabel.gameObject.name = "levelText";
-		hud.bestDepthMarker.bestTarget = null;
-		RunPrune(hud.bestDepthMarker);
+		hud.bestDepthMarker.bestTarget = Replace(hud.bestDepthMarker.bestTarget, null);
 		hud.bestDepthMarker.bestLabel.targetLabel.gameObject.name = "bestText";
 		hud.bestDepthMarker.gameObject.SetActive(false);
-		RectTransform gemIcon = (RectTransform)new GameObject("gemIcon", typeof(RectTransform)).transform;
-		gemIcon.SetParent(hud.transform, false);
+		RectTransform gemIcon = UI<RectTransform>("gemIcon", hud.transform);
 		Nest(hud, hud.canvas.gameObject);
 		hud.canvas.SetCanvas(false);
 
 		Panel_TextPopup popups = UI<Panel_TextPopup>("Panel_TextPopup", canvas);
-		popups.worldPositionGemIcon = gemIcon;
+		popups.worldPositionGemIcon = Replace(popups.worldPositionGemIcon, gemIcon);
 		TextPopup popup = UI<TextPopup>("TextPopup", runUIPrefabs.transform);
-		popup._gameObject = popup.gameObject;
-		popup._transform = (RectTransform)popup.transform;
+		popup._gameObject = Replace(popup._gameObject, popup.gameObject);
+		popup._transform = Replace(popup._transform, (RectTransform)popup.transform);
 		popup.uiText.gameObject.name = "popup";
-		RunPrune(popup);
-		popups.popupPrefab = popup;
+		popups.popupPrefab = Replace(popups.popupPrefab, popup);
 		CoinIcon coin = UI<CoinIcon>("CoinIcon", runUIPrefabs.transform);
-		coin._transform = (RectTransform)coin.transform;
-		RunPrune(coin);
-		popups.coinPrefab = coin;
-		RunPrune(popups);
+		coin._transform = Replace(coin._transform, (RectTransform)coin.transform);
+		popups.coinPrefab = Replace(popups.coinPrefab, coin);
 
 		Panel_Share share = Panel<Panel_Share>(canvas, s => s._root, true);
 		UI<UIGifPreview>("Preview", share._root.transform);
@@ -75,10 +67,8 @@ public static partial class Scene {
 			Widget<UIGameOverState_BannerAd>(gameOver, Panel_GameOver.GameOverState.BannerAdForCoins),
 			Widget<UIGameOverState_PracticeComplete>(gameOver, Panel_GameOver.GameOverState.PracticeComplete)
 		};
-		UnityEngine.Object.DestroyImmediate(gameOver.firstHelpLevels.gameObject);
-		UnityEngine.Object.DestroyImmediate(gameOver.firstHelpResources.gameObject);
-		gameOver.firstHelpLevels = gameOver.states[2];
-		gameOver.firstHelpResources = gameOver.states[3];
+		gameOver.firstHelpLevels = Replace(gameOver.firstHelpLevels, gameOver.states[2]);
+		gameOver.firstHelpResources = Replace(gameOver.firstHelpResources, gameOver.states[3]);
 		UIGameOverState_BeatScore score = (UIGameOverState_BeatScore)gameOver.states[0];
 		score.thisDepthRect = (RectTransform)score.thisDepth.transform;
 		score.thisDepth.gameObject.name = "bestDepth";

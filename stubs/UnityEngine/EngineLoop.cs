@@ -113,24 +113,32 @@ namespace UnityEngine
 			if (mb.go is null || !mb.go.activeH || !mb.awoken || mb.destroyed) return;
 			if (mb._enabled) Wake(mb); else Sleep(mb);
 		}
+		// Like Unity: first the whole subtree's activeInHierarchy is brought up to date, then the messages run (objects in hierarchy order).
 		internal static void Activate(GameObject g)
 		{
-			if (!g._activeSelf || g.activeH || g.destroyed) return;
-			g.activeH = true;
-			foreach (var c in g.comps.ToArray())
-			{
-				if (!g.activeH) return;
-				if (c is MonoBehaviour mb && !mb.destroyed) Wake(mb);
-			}
-			foreach (var ch in g._transform.children.ToArray()) { if (!g.activeH) return; Activate(ch.go); }
+			var list = new List<GameObject>();
+			Mark(g, true, list);
+			foreach (var o in list)
+				foreach (var c in o.comps.ToArray())
+				{
+					if (!o.activeH) break;
+					if (c is MonoBehaviour mb && !mb.destroyed) Wake(mb);
+				}
 		}
 		internal static void Deactivate(GameObject g)
 		{
-			if (!g.activeH) return;
-			g.activeH = false;
-			foreach (var c in g.comps.ToArray())
-				if (c is MonoBehaviour mb) { Sleep(mb); StopAll(mb, false); }
-			foreach (var ch in g._transform.children.ToArray()) Deactivate(ch.go);
+			var list = new List<GameObject>();
+			Mark(g, false, list);
+			foreach (var o in list)
+				foreach (var c in o.comps.ToArray())
+					if (!o.activeH && c is MonoBehaviour mb) { Sleep(mb); StopAll(mb, false); }
+		}
+		static void Mark(GameObject g, bool on, List<GameObject> list)
+		{
+			if (on ? !g._activeSelf || g.activeH || g.destroyed : !g.activeH) return;
+			g.activeH = on;
+			list.Add(g);
+			foreach (var ch in g._transform.children) Mark(ch.go, on, list);
 		}
 
 		// ---- destruction ----
