@@ -28,6 +28,7 @@ public static partial class Scene {
 		Button tapToStart = pre.tapCanvasGroup.gameObject.AddComponent<Button>();
 		tapToStart.onClick.AddListener(pre.OnClickedStartGame);
 		screenButtons.Add(tapToStart);
+		pre.tapCanvasGroup.blocksRaycasts = pre.tapCanvasGroup.interactable = false;
 		Nest(pre, pre._root, pre.mainCanvasGroup.gameObject, pre.logoRoot, pre.back.gameObject, pre.digbyCanvas.gameObject);
 		pre._root.transform.SetParent(pre.mainCanvasGroup.transform, false);
 		pre.loadingIcon.gameObject.SetActive(false);

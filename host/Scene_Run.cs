@@ -99,8 +99,8 @@ public static partial class Scene {
 		LM lm = LM.inst;
 		Digger_Player p = Digger_Player.PrimaryPlayer;
 		if(lm == null || p == null || lm.currentState == LevelState.None) return;
-		sb.AppendLine(string.Format("run: {0} depth {1}m gems {2} level {3}{4}{5}{6}", lm.currentState, p.bestDepth, p.cashEarned + p.cashQueue.Sum(), p.level,
-			lm.practiceMode ? " practice" : "", lm.tutorialActive ? " tutorial" : "", p.IsDead ? " dead" : ""));
+		sb.AppendLine(string.Format("run: {0} depth {1}m gems {2} level {3} theme {7}{4}{5}{6}", lm.currentState, p.bestDepth, p.cashEarned + p.cashQueue.Sum(), p.level,
+			lm.practiceMode ? " practice" : "", lm.tutorialActive ? " tutorial" : "", p.IsDead ? " dead" : "", TM.inst.current.themType));
 		Dictionary<(int, int), char> map = new Dictionary<(int, int), char>();
 		foreach(Chunk c in lm.spawnedChunks)
 			foreach(Tile t in c.spawnedTiles){

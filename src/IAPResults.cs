@@ -1,6 +1,5 @@
 public enum IAPResults
 {
 	Success,
-	Paid = Success,
 	Failed
 }

@@ -57,7 +57,7 @@ public class Panel_Digbots_Upsell : UIContainer
 
     void OnPurchaseComplete(IAPResults result)
     {
-        if (result == IAPResults.Paid)
+        if (result == IAPResults.Success)
         {
             DBM.inst.EmptyAllDigBots();
             GM.inst.currentSaveData.autoBots = true;
