@@ -23,6 +23,9 @@ public class GM : MonoBehaviour
 	public bool showUpdateMessage = false;
 	public bool finishedProcessingAndroid = false;
 
+	// The clock at launch, moved on by the frame loop's real time.
+	private DateTime launchTime = DateTime.Now;
+
 	public string rateUsURL = "market://details?id=com.sollerio.digby";
 
 	public int costCharacters { get { return currentShopInventory.costCharacters; } }
@@ -77,9 +80,6 @@ public class GM : MonoBehaviour
 	{
 		SaveGame(true, true);
 	}
-
-	// The clock at launch, moved on by the frame loop's real time.
-	private DateTime launchTime = DateTime.Now;
 
 	public DateTime GetNowTime()
 	{
