@@ -4,16 +4,15 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static Game;
 
 // The cards, gift packs, card sets and the shop, through CardM and the panels as the start joins them.
 public class CardsTests {
-	static SaveData Save => GM.inst.currentSaveData;
 	static void Do(params string[] lines){ foreach(string line in lines) Commands.Execute(line); }
 
 	// The game started on a save folder (a fresh one if none), past the boot; setup changes the save before that start.
 	static void NewGame(Action<SaveData> setup = null, string folder = null){
-		Environment.SetEnvironmentVariable("DIGBY_DATA_PATH", folder ?? Directory.CreateTempSubdirectory("digby").FullName);
-		Scene.Build();
+		Start(folder);
 		if(setup != null){
 			setup(Save);
 			GM.inst.SaveGame();

@@ -3,24 +3,17 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 // Issue 6: customisation, event skins, digbots, missions and double gems, through the scene the start builds and the typed commands.
 public class CustomiseTests
 {
-	static SaveData Save => GM.inst.currentSaveData;
 
 	static void Boot(Action before = null)
 	{
-		Environment.SetEnvironmentVariable("DIGBY_DATA_PATH", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "digby-customise-" + Guid.NewGuid().ToString("N"))).FullName);
-		Scene.Build();
+		Start();
 		before?.Invoke();
 		EngineLoop.Run(1f);
-	}
-
-	static string Do(params string[] lines)
-	{
-		foreach (string line in lines) Assert.Equal("", Commands.Execute(line));
-		return Commands.Execute("screen");
 	}
 
 	static string Buttons(string screen) => screen.Split('\n').FirstOrDefault(l => l.StartsWith("buttons:")) ?? "";

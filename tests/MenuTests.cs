@@ -3,27 +3,17 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 // Issue 3: boot, menu, panels, input and the save, through the scene the start builds and the typed commands.
 public class MenuTests
 {
-	static SaveData Save => GM.inst.currentSaveData;
-
-	static string NewFolder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "digby-menu-" + Guid.NewGuid().ToString("N"))).FullName;
 
 	static string Boot(string data = null)
 	{
-		data = data ?? NewFolder();
-		Environment.SetEnvironmentVariable("DIGBY_DATA_PATH", data);
-		Scene.Build();
+		data = Start(data);
 		EngineLoop.Run(6f);
 		return data;
-	}
-
-	static string Do(params string[] lines)
-	{
-		foreach (string line in lines) Assert.Equal("", Commands.Execute(line));
-		return Commands.Execute("screen");
 	}
 
 	[Fact]

@@ -3,17 +3,16 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 // Issue 4 (run core): a run from the menu's tap, its hazards and death, the first play; then the rules they rest on.
 public class RunTests
 {
-	static SaveData Save => GM.inst.currentSaveData;
 	static Digger_Player Player => Digger_Player.PrimaryPlayer;
 
 	static void Boot(bool firstPlay = false, int bestDepth = 10)
 	{
-		Environment.SetEnvironmentVariable("DIGBY_DATA_PATH", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "digby-run-" + Guid.NewGuid().ToString("N"))).FullName);
-		Scene.Build();
+		Start();
 		if (!firstPlay)
 		{
 			Save.seenSwipeMovementTutorial = Save.seenFirstDrillBotTutorial = true;
@@ -21,11 +20,6 @@ public class RunTests
 			Save.NumRuns = 5;
 		}
 		EngineLoop.Run(6f);
-	}
-
-	static void Do(params string[] lines)
-	{
-		foreach (string line in lines) Assert.Equal("", Commands.Execute(line));
 	}
 
 	static Tile TileAt(float x, float y)

@@ -3,29 +3,21 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 // Issue 4 (themes, HUD, game over): the game over's widgets and the way back to the menu, re-theming a run; then the gems-to-coins rule.
 public class RunUITests
 {
-	static SaveData Save => GM.inst.currentSaveData;
 	static Digger_Player Player => Digger_Player.PrimaryPlayer;
 
 	static string Boot(string data = null)
 	{
-		data = data ?? Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "digby-runui-" + Guid.NewGuid().ToString("N"))).FullName;
-		Environment.SetEnvironmentVariable("DIGBY_DATA_PATH", data);
-		Scene.Build();
+		data = Start(data);
 		Save.seenSwipeMovementTutorial = Save.seenFirstDrillBotTutorial = true;
 		Save.NumRuns = 5;
 		Save.depthStat.LogStat(2);
 		EngineLoop.Run(4f);
 		return data;
-	}
-
-	static string Do(params string[] lines)
-	{
-		foreach (string line in lines) Assert.Equal("", Commands.Execute(line));
-		return Commands.Execute("screen");
 	}
 
 	static UIGameOverState Widget(Panel_GameOver.GameOverState state) => Panel_GameOver.inst.states.First(s => s.state == state);
