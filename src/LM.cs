@@ -382,11 +382,22 @@ public class LM : MonoBehaviour
 
 	public IEnumerator PreGameProcess()
 	{
+		// An empty loadout slot and a card that could fill it: the forced pick first (its close uses the loadout); else the loadout is used now.
+		SaveData save = GM.inst.currentSaveData;
+		if (!practiceMode && save.GetNumberOfEmptyLoadoutSlots() > 0 && save.GetNumberOfValidCardsInCollection() > 0)
+		{
+			Panel_CardInventory.inst.ShowForced();
+			while (Panel_CardInventory.inst.IsInContainerStack())
+				yield return null;
+		}
+		else
+			UICardSlotManager.inst.Use();
 		Panel_PreGame.inst.Show_Logo(LogoState.Hide);
 		UIContainer.ClearContainerStack();
 		yield return null;
 
 		CardM.inst.CalculateCardBonuses();
+		ApplyTileSwaps();
 		CM.inst.target = Digger_Player.PrimaryPlayer._transform;
 		if (!practiceMode)
 			Panel_CardRevive.inst.SetupInGameCards();
@@ -406,6 +417,29 @@ public class LM : MonoBehaviour
 		{
 			Panel_CardRevive.inst.reviveInProcess = true;
 			StartCoroutine(PlayHeadstartSequence(headstartCard));
+		}
+	}
+
+	// The chunks built at the menu came before the loadout's swaps were known: their tiles take the swaps now.
+	void ApplyTileSwaps()
+	{
+		for (int i = 0; i < spawnedChunks.Count; i++)
+		{
+			Chunk c = spawnedChunks[i];
+			foreach (Tile t in c.spawnedTiles.ToArray())
+			{
+				TileType type = CardM.inst.currentCardBonusInfo.ProcessTileSwap(t.tileType);
+				if (type == t.tileType || !t.gameObject.activeSelf || t.currentChunk != c)
+					continue;
+				t.FixNeighbours();
+				t.ClearNeighbours();
+				t.DestroyObject();
+				c.spawnedTiles.Remove(t);
+				Tile swapped = SpawnTile(type, t._transform.position, c);
+				swapped.currentChunk = c;
+				c.spawnedTiles.Add(swapped);
+				swapped.SetupNeighbours();
+			}
 		}
 	}
 
@@ -443,6 +477,7 @@ public class LM : MonoBehaviour
 		UIContainer.ClearContainerStack();
 		InGameHUD.inst.Toggle(false, true);
 		ClearWorld();
+		CardM.inst.currentCardBonusInfo = null;
 		yield return null;
 		BuildWorld();
 		yield return StartCoroutine(ShowMenu(false));

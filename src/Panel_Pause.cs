@@ -64,6 +64,7 @@ public class Panel_Pause : UIContainer
 		this.countdownText.text = "1";
 		yield return new WaitForSecondsRealtime(1f);
 		SprocketInputModule.inst.blockInput = false;
+		this._countdownRoot.SetActive(false);
 		UIContainer.ForceGoBack();
 		yield break;
 	}

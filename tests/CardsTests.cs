@@ -99,18 +99,31 @@ public class CardsTests {
 		Assert.Equal(15, Save.coins);
 	}
 
-	// Job 2: the forced pick offers the best cards for the empty slots until they are full, then starts the run's card use.
+	// Job 2: a tap with empty loadout slots and cards to fill them opens the forced pick; once they are full the run starts with them in use.
 	[Fact]
-	public void ForcedPick_FillsTheEmptySlots(){
+	public void ForcedPick_FillsTheEmptySlotsBeforeTheRun(){
 		NewGame(s => Player(0, new[]{ 1, 8, 14, 20 }, new[]{ -1, 9 }));
-		Panel_CardInventory.inst.ShowForced();
-		Do("wait 1");
+		Do("wait 3", "tap", "wait 1");
+		Assert.Equal("Panel_CardInventory", UIContainer.currentContainer.name);
+		Assert.NotEqual(LevelState.Playing, LM.inst.currentState);
 		Panel_CardInventory.inst.forcedCardSelection[0].OnClicked();
 		Do("wait 2");
 		Panel_CardInventory.inst.forcedCardSelection[0].OnClicked();
-		Do("wait 3");
+		Do("wait 5");
 		Assert.DoesNotContain(-1, Save.currentLoadout);
-		Assert.Equal("Panel_PreGame", UIContainer.currentContainer.name);
+		Assert.Equal(LevelState.Playing, LM.inst.currentState);
+		Assert.Equal(Save.currentLoadout.Select(Card), CardM.inst.currentCardBonusInfo.usedCards);
+		Assert.Equal(0f, UICardSlotManager.inst.canvas.alpha);
+	}
+
+	// Job 3: a tile swap reaches the chunks that the menu built before the run's bonuses were known.
+	[Fact]
+	public void Run_TileSwapReachesTheMenusChunks(){
+		NewGame(s => Player(0, new[]{ 29 }, new[]{ 29 }));
+		int Lava() => LM.inst.spawnedChunks.SelectMany(c => c.spawnedTiles).Count(t => t.gameObject.activeSelf && t.tileType == TileType.DestructibleKill);
+		Assert.True(Lava() > 0);
+		Do("wait 3", "tap", "wait 1");
+		Assert.Equal(0, Lava());
 	}
 
 	// Job 3: the loadout's bar shows in the run, the headstart card drills down, the lava shield revives the player.

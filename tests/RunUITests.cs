@@ -58,6 +58,19 @@ public class RunUITests
 	}
 
 	[Fact]
+	public void PauseStopsTheRunAndResumesAfterACountdownThatThenLeaves()
+	{
+		Boot();
+		Do("tap", "wait 5", "key pause");
+		Assert.IsType<Panel_Pause>(UIContainer.currentContainer);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Contains("countdownText: 2", Do("click Panel_Pause.OnClickedResume", "wait 1.5"));
+		Assert.DoesNotContain("countdownText", Do("wait 2"));
+		Assert.Null(UIContainer.currentContainer);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
 	public void ChoosingAnotherThemeRethemesTheRunsTiles()
 	{
 		Boot();
