@@ -34,12 +34,13 @@ public static class Commands {
 			EngineLoop.Step();
 			return "";
 		case "swipe":
-			if(words.Length < 2 || !swipes.ContainsKey(words[1])) return "swipe left|right|up|down";
+			if(words.Length < 2 || !swipes.ContainsKey(words[1]) || words.Length > 2 && words[2] != "top") return "swipe left|right|up|down [top]";
+			if(words.Length > 2) centre.y = Screen.height * 0.7f;
 			Input.SetMousePosition(centre);
 			Input.SetMouseButton(0, true);
 			EngineLoop.Step();
 			for(int i = 1; i <= 2; i++){
-				Input.SetMousePosition(centre + (Vector3)(swipes[words[1]] * 150f * i));
+				Input.SetMousePosition(centre + (Vector3)(swipes[words[1]] * 250f * i));
 				EngineLoop.Step();
 			}
 			Input.SetMouseButton(0, false);
@@ -53,7 +54,7 @@ public static class Commands {
 			EngineLoop.Step();
 			return "";
 		case "click":
-			return words.Length < 2 ? "click Type.Method [args]" : Click(words[1], words.Skip(2).ToArray());
+			return words.Length < 2 ? "click Type[#N].Method [args]" : Click(words[1], words.Skip(2).ToArray());
 		case "wait":
 			float seconds;
 			if(words.Length < 2 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) return "wait S";
@@ -84,17 +85,30 @@ public static class Commands {
 		return true;
 	}
 
+	// A button under a hidden canvas, hidden or disabled can't be pressed.
+	public static bool Pressable(Component key){
+		return key == null || key.gameObject.activeInHierarchy && !(key is UIKey k && k.disabled) && InGroups(key.transform, g => g.alpha > 0f);
+	}
+
+	// Acts on the N-th instance on screen (active, under an open panel); a panel's opener acts only while the panel is closed.
 	static string Click(string name, string[] args){
-		int dot = name.LastIndexOf('.');
-		if(dot < 0) return "click Type.Method [args]";
-		Type type = typeof(UIContainer).Assembly.GetType(name.Substring(0, dot));
-		if(type == null) return "no type " + name.Substring(0, dot);
-		Behaviour target = UnityEngine.Object.FindObjectsOfType(type).Cast<Behaviour>().FirstOrDefault(b => b.isActiveAndEnabled);
-		if(target == null) return "no " + type.Name + " in the scene";
-		UIKey key;
-		if(Scene.keys.TryGetValue(string.Join(" ", new[]{name}.Concat(args)), out key) && (key.disabled || !key.gameObject.activeInHierarchy)) return "the key is disabled";
+		int dot = name.LastIndexOf('.'), n = 1;
+		string[] part = name.Substring(0, Math.Max(dot, 0)).Split('#');
+		if(dot < 0 || part.Length > 2 || part.Length == 2 && !int.TryParse(part[1], out n)) return "click Type[#N].Method [args]";
+		name = part[0] + name.Substring(dot);
+		dot = part[0].Length;
+		Type type = typeof(UIContainer).Assembly.GetType(part[0]);
+		if(type == null) return "no type " + part[0];
 		MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(m => m.Name == name.Substring(dot + 1) && m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.IsOptional));
 		if(method == null) return "no method " + name;
+		Func<Component, Component> key;
+		if(!Scene.keys.TryGetValue(string.Join(" ", new[]{name}.Concat(args)), out key)) Scene.keys.TryGetValue(name, out key);
+		bool opener = method.Name == "FocusOnThis" && key != null;
+		Behaviour[] all = UnityEngine.Object.FindObjectsOfType(type).Cast<Behaviour>().Where(b => b.isActiveAndEnabled).ToArray();
+		if(all.Length == 0) return "no " + type.Name + " in the scene";
+		Behaviour target = all.Where(b => opener != (b.GetComponentInParent<UIContainer>()?.IsInContainerStack() ?? true)).ElementAtOrDefault(n - 1);
+		if(target == null) return opener ? type.Name + " is open already" : type.Name + (n > 1 ? " #" + n : "") + " is not on screen";
+		if(key != null && !Pressable(key(target))) return "the key is disabled";
 		ParameterInfo[] parameters = method.GetParameters();
 		object[] values = new object[parameters.Length];
 		for(int i = 0; i < parameters.Length; i++){

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 public static partial class Scene {
 	public static GameObject root;
 	public static List<Button> screenButtons = new List<Button>();
-	public static Dictionary<string, UIKey> keys = new Dictionary<string, UIKey>();
+	public static Dictionary<string, System.Func<Component, Component>> keys = new Dictionary<string, System.Func<Component, Component>>();
 
 	public static void Build(){
 		EngineLoop.Reset();
@@ -71,9 +71,14 @@ public static partial class Scene {
 		return real;
 	}
 
-	// The buttons a click goes through: it is refused while the button is hidden or disabled.
-	static void Keys(Component panel, params (string method, UIKey key)[] buttons){
-		foreach((string method, UIKey key) in buttons) keys[panel.GetType().Name + "." + method] = key;
+	// The buttons (or objects) a click goes through: it is refused while the button is hidden or disabled; a panel's FocusOnThis among them is its opener.
+	static void Keys(Component panel, params (string method, Component key)[] buttons){
+		foreach((string method, Component key) in buttons) keys[panel.GetType().Name + "." + method] = _ => key;
+	}
+
+	// The same, for a type with many instances: the button found on the instance clicked.
+	static void Keys<T>(T prefab, params (string method, System.Func<T, Component> key)[] buttons) where T : Component {
+		foreach((string method, System.Func<T, Component> key) in buttons) keys[typeof(T).Name + "." + method] = c => key((T)c);
 	}
 
 	// A file of src/Data (copied next to the build), read with TinyJSON.

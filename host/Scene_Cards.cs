@@ -29,6 +29,7 @@ public static partial class Scene {
 		Transform canvas = Find<UICanvasController>().transform;
 
 		UICardSlotManager bar = UI<UICardSlotManager>("UICardSlotManager", canvas);
+		bar.canvas = Replace(bar.canvas, bar.gameObject.AddComponent<CanvasGroup>());
 		bar.cardSlotsRect = Kids<RectTransform>(bar, "cardSlotsRect", 3);
 		bar.emptyRects = Kids<RectTransform>(bar, "emptyRects", 3);
 		bar.emptySlots = Objs(bar, "emptySlots", 3);
@@ -96,6 +97,8 @@ public static partial class Scene {
 		Nest(sets.cardSetPrefab, sets.cardSetPrefab.displayRoot, sets.cardSetPrefab.hiddenRoot, sets.cardSetPrefab.canvas.gameObject);
 		sets.cardSetPrefab.slots = SlotRow("setCard", sets.cardSetPrefab.displayRoot.transform, 3);
 		sets.cardSetPrefab.gameObject.SetActive(false);
+		Keys(sets, ("FocusOnThis", (Component)null));
+		Keys(sets.cardSetPrefab, ("OnClicked_Restock", s => s.restockButton), ("OnClicked_EquipSet", s => s.equipButton));
 		sets._root.SetActive(false);
 
 		Panel_Shop shop = UI<Panel_Shop>("Panel_Shop", canvas);
@@ -202,9 +205,10 @@ public static partial class Scene {
 		return row;
 	}
 
-	// What the prefab held: the slot's own rect as _transform, no card yet.
+	// What the prefab held: the slot's own rect as _transform, its content under its root, no card yet.
 	static UICardSlot FixSlot(UICardSlot s){
 		s._transform = Replace(s._transform, s.gameObject.AddComponent<RectTransform>());
+		Nest(s, s.root);
 		s.cachedCard = null;
 		return s;
 	}

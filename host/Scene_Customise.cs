@@ -67,6 +67,7 @@ public static partial class Scene {
 		widget.starsOn = Objs(widget, "starOn", 3);
 		widget.starsOff = Objs(widget, "starOff", 3);
 		missions.missionPrefab = Replace(missions.missionPrefab, widget);
+		Keys(widget, ("OnClickedCompleteMission", w => w.completeButton));
 		UIMissionContainer container = UI<UIMissionContainer>("UIMissionContainer", customisePrefabs.transform);
 		container._transform = Replace(container._transform, (RectTransform)container.transform);
 		missions.containerPrefab = Replace(missions.containerPrefab, container);
@@ -74,9 +75,9 @@ public static partial class Scene {
 		Panel<Panel_DoubleGems>(canvas, p => p.root, false);
 
 		Keys(custom, ("OnClickedSelectTheme", custom.selectThemeButton), ("OnClickedSelectPlayer", custom.selectSkinButton), ("OnClickedBuyPlayer", custom.buySkinButton));
-		Keys(events, ("OnClickedSelectPlayer", events.selectSkinButton), ("OnClickedBuyPlayer", events.buySkinButton));
-		Keys(dig, ("OnClicked_UpgradeSpeed", dig.upgradeSpeedButton), ("OnClicked_UpgradeBucket", dig.upgradeBucketButton), ("OnClicked_EmptyBucket", dig.emptyBucketButton), ("OnClicked_ConvertGems", dig.cashOutButton));
-		Keys(upsell, ("OnClicked_WatchAd", upsell.adButton));
+		Keys(events, ("FocusOnThis", (Component)null), ("OnClickedSelectPlayer", events.selectSkinButton), ("OnClickedBuyPlayer", events.buySkinButton));
+		Keys(dig, ("OnClicked_UpgradeSpeed", dig.upgradeSpeedButton), ("OnClicked_UpgradeBucket", dig.upgradeBucketButton), ("OnClicked_EmptyBucket", dig.emptyBucketButton), ("OnClicked_ConvertGems", dig.cashOutButton), ("OnEndEdit_BotName", dig.nameField));
+		Keys(upsell, ("FocusOnThis", dig.buttonOpenBuyAutoBuckets.transform), ("OnClicked_WatchAd", upsell.adButton));
 	}
 
 	// Labels and prices show under their own names on the screen.

@@ -11,7 +11,7 @@ public static partial class Scene {
 		Add<SM>("SM").clips = Clips(Enum.GetValues(typeof(SFXType)).Length);
 		Add<MusicM>("MusicM").stateClips = Clips(Enum.GetValues(typeof(MusicState)).Length);
 		Add<LocM>("LocM");
-		Add<SprocketInputModule>("EventSystem");
+		Add<SprocketInputModule>("EventSystem").gameObject.AddComponent<UnityEngine.EventSystems.EventSystem>();
 		Add<AchievementManager>("AchievementManager");
 		Transform canvas = UI<UICanvasController>("Canvas", root.transform).transform;
 
@@ -51,10 +51,12 @@ public static partial class Scene {
 		Panel<Panel_Credits>(canvas, c => c._root, true);
 		Panel_WhatsNew whatsNew = Panel<Panel_WhatsNew>(canvas, w => w._root, false);
 		whatsNew.buttonAnimateGO.SetActive(false);
+		Keys(whatsNew, ("OnClicked_Continue", whatsNew.continueKey));
 		Panel<Panel_RateUs>(canvas, r => r._root, true);
 		Panel<Panel_NotificationRequest>(canvas, n => n._root, false);
 		Panel_ReplayKit replayKit = Panel<Panel_ReplayKit>(canvas, r => r._root, true);
 		UI<Panel_ReplayKit_ButtonController>("ButtonController", replayKit._root.transform);
+		Keys(replayKit, ("FocusOnThis", (Component)null));
 		Panel_Stats stats = Panel<Panel_Stats>(canvas, s => s._root, true);
 		StatWidget<UIStatWidgetOverallMetrics>(stats, "STATS_DISTANCE").metricType = UIStatWidgetOverallMetrics.MetricType.Distance;
 		StatWidget<UIStatWidgetOverallMetrics>(stats, "STATS_GEMS").metricType = UIStatWidgetOverallMetrics.MetricType.Gems;
@@ -67,10 +69,12 @@ public static partial class Scene {
 		Panel_Pause pause = Panel<Panel_Pause>(canvas, p => p._root, false, p => p._countdownRoot);
 		pause.countdownText.transform.SetParent(pause._countdownRoot.transform, false);
 		pause._countdownRoot.SetActive(false);
+		Keys(pause, ("OnClickedQuit", pause.buttonQuit.transform));
 		Panel<Panel_ConfirmPrompt>(canvas, c => c._root, false);
 		Panel<Panel_PracticePrompt>(canvas, p => p._root, false);
 		Panel_Tutorial tutorial = Panel<Panel_Tutorial>(canvas, t => t._root, false);
 		tutorial.digBotTutorialIcon.SetActive(false);
+		Keys(tutorial, ("OnClicked_Continue", tutorial.continueKey));
 		Panel_TutorialInGame inGame = UI<Panel_TutorialInGame>("Panel_TutorialInGame", canvas);
 		Nest(inGame, inGame.root);
 		Panel_FrameCounter fps = UI<Panel_FrameCounter>("Panel_FrameCounter", canvas);
@@ -82,13 +86,16 @@ public static partial class Scene {
 		Panel_Customisation customise = Find<Panel_Customisation>();
 		if(customise != null) customise.focusReason = ContainerFocusReason.NavigatedToNewStack;
 		UIArrowMenuController arrows = UI<UIArrowMenuController>("UIArrowMenu", Find<UICanvasController>().transform);
+		arrows.canvas = Replace(arrows.canvas, arrows.gameObject.AddComponent<CanvasGroup>());
 		foreach(ArrowButtonType type in Enum.GetValues(typeof(ArrowButtonType))) arrows.buttons.Add(ArrowButton(arrows, type));
-		arrows.buttonArrowOpen = ArrowButton(arrows, ArrowButtonType.ArrowClose);
+		arrows.buttonArrowOpen = Replace(arrows.buttonArrowOpen, ArrowButton(arrows, ArrowButtonType.ArrowClose));
 		arrows.buttonArrowOpen.gameObject.name = "ArrowOpen";
-		arrows.buttonGoogle_Achievements = ArrowButton(arrows, ArrowButtonType.LeaderboardsGP);
+		arrows.buttonGoogle_Achievements = Replace(arrows.buttonGoogle_Achievements, ArrowButton(arrows, ArrowButtonType.LeaderboardsGP));
 		arrows.buttonGoogle_Achievements.gameObject.name = "GoogleAchievements";
-		arrows.buttonGoogle_Leaderboards = arrows.buttons.First(b => b.type == ArrowButtonType.LeaderboardsGP);
+		arrows.buttonGoogle_Leaderboards = Replace(arrows.buttonGoogle_Leaderboards, arrows.buttons.First(b => b.type == ArrowButtonType.LeaderboardsGP));
 		arrows.canvas.SetCanvas(false);
+		Keys(Find<Panel_Stats>(), ("FocusOnThis", arrows.buttons[(int)ArrowButtonType.Stats].key));
+		Keys(Find<Panel_Digbots>(), ("FocusOnThis", arrows.buttons[(int)ArrowButtonType.Digbots].key));
 		Find<Panel_Settings>().buttonPrefab.text.gameObject.name = "row";
 		foreach(Type t in new[]{ typeof(Panel_Settings), typeof(Panel_NotificationRequest), typeof(Panel_ReplayKit), typeof(Panel_Stats), typeof(Panel_ConfirmPrompt), typeof(Panel_PracticePrompt), typeof(Panel_Tutorial) }){
 			Component panel = root.GetComponentInChildren(t, true);
@@ -102,10 +109,10 @@ public static partial class Scene {
 		Panel_PreGame pre = Find<Panel_PreGame>();
 		if(pre.logoRoot.activeInHierarchy && pre.logoCanvas.alpha > 0f) sb.AppendLine("logo: " + pre.currentLogoState);
 		UIContainer top = UIContainer.currentContainer;
-		string keys = top == null ? "" : string.Join(" ", top.GetComponentsInChildren<UIKey>().Where(k => !k.disabled).Select(k => k.gameObject.name));
+		string keys = top == null ? "" : string.Join(" ", top.GetComponentsInChildren<UIKey>().Where(Commands.Pressable).Select(k => k.gameObject.name));
 		if(keys.Length > 0) sb.AppendLine("buttons: " + keys);
 		UIArrowMenuController arrows = UIArrowMenuController.inst;
-		if(top == pre && arrows.canvas.alpha > 0f) sb.AppendLine("arrow menu: " + string.Join(" ", arrows.buttons.Where(b => b.canvas.alpha > 0f).Select(b => b.gameObject.name)));
+		if(top == pre && arrows.canvas.alpha > 0f) sb.AppendLine("arrow menu: " + string.Join(" ", arrows.GetComponentsInChildren<UIArrowButton>().Where(b => b.canvas.alpha > 0f && Commands.Pressable(b.key)).Select(b => b.gameObject.name)));
 	}
 
 	static AudioClip[] Clips(int n){

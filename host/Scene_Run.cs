@@ -49,7 +49,8 @@ public static partial class Scene {
 		laser.redKillEffect = laser.yellowKillEffect = laser.redDeathEffect = laser.yellowDeathEffect = dust;
 		laser._triggerCollider.isTrigger = true;
 		laser._triggerCollider.gameObject.layer = RunTriggerLayer;
-		laser._triggerCollider.gameObject.AddComponent<LaserTrigger>().laser = laser;
+		LaserTrigger trigger = laser._triggerCollider.gameObject.AddComponent<LaserTrigger>();
+		trigger.laser = Replace(trigger.laser, laser);
 		laser._triggerCollider.gameObject.SetActive(false);
 		RunPrune(laser);
 
@@ -103,13 +104,11 @@ public static partial class Scene {
 			lm.practiceMode ? " practice" : "", lm.tutorialActive ? " tutorial" : "", p.IsDead ? " dead" : "", TM.inst.current.themType));
 		Dictionary<(int, int), char> map = new Dictionary<(int, int), char>();
 		foreach(Chunk c in lm.spawnedChunks)
-			foreach(Tile t in c.spawnedTiles){
-				if(!t.gameObject.activeInHierarchy) continue;
-				map[RunCell(t.transform.position)] = t.Explode != null && t.Explode.IsTickingDown ? '!' : ".TLB#GJJJJJJJJJZ"[(int)t.tileType];
-				Tile_Laser l = t as Tile_Laser;
-				if(l != null && l.partner != null && l._triggerCollider.gameObject.activeInHierarchy)
-					for(float x = Mathf.Min(l.transform.position.x, l.partner.transform.position.x) + 1; x < Mathf.Max(l.transform.position.x, l.partner.transform.position.x); x++) map[RunCell(new Vector3(x, l.transform.position.y))] = '=';
-			}
+			foreach(Tile t in c.spawnedTiles)
+				if(t.gameObject.activeInHierarchy) map[RunCell(t.transform.position)] = t.Explode != null && t.Explode.IsTickingDown ? '!' : ".TLB#GJJJJJJJJJZ"[(int)t.tileType];
+		foreach(Tile_Laser l in lm.spawnedChunks.SelectMany(c => c.spawnedTiles).OfType<Tile_Laser>())
+			if(l.gameObject.activeInHierarchy && l.partner != null && l._triggerCollider.gameObject.activeInHierarchy)
+				for(float x = Mathf.Min(l.transform.position.x, l.partner.transform.position.x) + 1; x < Mathf.Max(l.transform.position.x, l.partner.transform.position.x); x++) map[RunCell(new Vector3(x, l.transform.position.y))] = '=';
 		foreach(CaveInRock r in CaveInRock.activeRocks) map[RunCell(r.transform.position)] = 'R';
 		foreach(Digger_BadGuy b in Digger_BadGuy.badGuys) map[RunCell(b.transform.position)] = b.badGuyType == BadGuyType.Exploder ? 'E' : 'H';
 		if(!p.IsDead) map[RunCell(p.transform.position)] = '@';

@@ -67,6 +67,7 @@ public static partial class Scene {
 			Widget<UIGameOverState_BannerAd>(gameOver, Panel_GameOver.GameOverState.BannerAdForCoins),
 			Widget<UIGameOverState_PracticeComplete>(gameOver, Panel_GameOver.GameOverState.PracticeComplete)
 		};
+		Keys(gameOver, ("OnClickedShare", gameOver.buttonShare.transform));
 		gameOver.firstHelpLevels = Replace(gameOver.firstHelpLevels, gameOver.states[2]);
 		gameOver.firstHelpResources = Replace(gameOver.firstHelpResources, gameOver.states[3]);
 		UIGameOverState_BeatScore score = (UIGameOverState_BeatScore)gameOver.states[0];
@@ -86,6 +87,7 @@ public static partial class Scene {
 		w.heightRect = 150;
 		w._rootRect = (RectTransform)w._root.transform;
 		Nest(w, w._root);
+		if(w._root.GetComponentInChildren<Text>(true) == null) UI<Text>("widget", w._root.transform).text = state.ToString();
 		w.help.SetActive(false);
 		w._root.SetActive(false);
 		return w;

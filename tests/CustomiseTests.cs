@@ -104,7 +104,8 @@ public class CustomiseTests
 		Save.AddCoins(10);
 		DBM.inst.AddNewDigBot();
 		DigBotData bot = Save.bots[0];
-		Assert.Contains("bucketContentsText: 50 / 50 GEMS", Do("click Panel_Digbots.FocusOnThis"));
+		Panel_Digbots.inst.FocusOnThis();
+		Assert.Contains("bucketContentsText: 50 / 50 GEMS", Do());
 		Do("click Panel_Digbots.OnClicked_EmptyBucket");
 		Assert.Equal(50, Save.botGemStore);
 		BotsAge(125f);
@@ -122,7 +123,8 @@ public class CustomiseTests
 	{
 		Boot();
 		DBM.inst.AddNewDigBot();
-		Assert.Contains("nameText: Bob", Do("click Panel_Digbots.FocusOnThis", "click Panel_Digbots.OnEndEdit_BotName Bob"));
+		Panel_Digbots.inst.FocusOnThis();
+		Assert.Contains("nameText: Bob", Do("click Panel_Digbots.OnEndEdit_BotName Bob"));
 		Panel_Digbots.inst.OnEndEdit_BotName("Bo\uD800b");
 		Assert.Equal("Bob", Save.bots[0].botName);
 		Assert.Contains("That name can't be used.", Do());
@@ -137,7 +139,8 @@ public class CustomiseTests
 		Digger_Player.PrimaryPlayer.bestDepth = 300f;
 		UIGameOverState_BotUnlock.ProcessProgress();
 		Assert.Equal(2, Save.bots.Count);
-		string screen = Do("click Panel_Digbots.FocusOnThis", "click Panel_Digbots.CycleRight");
+		Panel_Digbots.inst.FocusOnThis();
+		string screen = Do("click Panel_Digbots.CycleRight");
 		Assert.Contains("indexText: DIGBOT 2 OF 2", screen);
 		Assert.Contains("nameText: Steve", screen);
 		Assert.Contains("nextBotDrillDepth: NEXT DIGBOT AT 500m", Do("click Panel_Digbots.CycleRight"));
@@ -148,7 +151,9 @@ public class CustomiseTests
 	{
 		Boot();
 		DBM.inst.AddNewDigBot();
-		Do("click Panel_Digbots.FocusOnThis", "click Panel_Digbots_Upsell.FocusOnThis", "click Panel_Digbots_Upsell.OnClicked_Upsell");
+		Panel_Digbots.inst.FocusOnThis();
+		Panel_Digbots_Upsell.inst.FocusOnThis();
+		Do("click Panel_Digbots_Upsell.OnClicked_Upsell");
 		Assert.False(Save.autoBots);
 		Assert.Contains("panel: Panel_Digbots", Do("click Panel_Digbots_Upsell.OnClicked_WatchAd", "wait 0.5"));
 		Assert.Equal(50, Save.botGemStore);
@@ -163,7 +168,8 @@ public class CustomiseTests
 		Save.level = 3;
 		Save.RecordRun(300f, 40, 60f, KillReason.CaveIn, null, null, new StatContainer(), new StatContainer(), new StatContainer(), new StatContainer(), ThemeTypes.Classic);
 		DBM.inst.AddNewDigBot();
-		Do("click Panel_Digbots.FocusOnThis", "click Panel_Digbots.OnClicked_EmptyBucket", "key cancel", "wait 1");
+		Panel_Digbots.inst.FocusOnThis();
+		Do("click Panel_Digbots.OnClicked_EmptyBucket", "key cancel", "wait 1");
 		Assert.Equal(1, MM.inst.NumMissionsComplete());
 		string screen = Do("click Panel_PreGame.OnClickedMissions");
 		Assert.Contains("missionDescription: DIG 250/250 METRES", screen);
