@@ -95,11 +95,11 @@ public static class Commands {
 		int dot = name.LastIndexOf('.'), n = 1;
 		string[] part = name.Substring(0, Math.Max(dot, 0)).Split('#');
 		if(dot < 0 || part.Length > 2 || part.Length == 2 && !int.TryParse(part[1], out n)) return "click Type[#N].Method [args]";
-		name = part[0] + name.Substring(dot);
-		dot = part[0].Length;
+		string methodName = name.Substring(dot + 1);
+		name = part[0] + "." + methodName;
 		Type type = typeof(UIContainer).Assembly.GetType(part[0]);
 		if(type == null) return "no type " + part[0];
-		MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(m => m.Name == name.Substring(dot + 1) && m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.IsOptional));
+		MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.IsOptional));
 		if(method == null) return "no method " + name;
 		Func<Component, Component> key;
 		if(!Scene.keys.TryGetValue(string.Join(" ", new[]{name}.Concat(args)), out key)) Scene.keys.TryGetValue(name, out key);

@@ -354,12 +354,18 @@ public class LM : MonoBehaviour
 		for (int i = 0; i < tutorialTiles.Count; i++)
 		{
 			var d = tutorialTiles[i];
-			Tile t = SpawnTile(d.type, d.position, d.chunk);
-			t.currentChunk = d.chunk;
-			d.chunk.spawnedTiles.Add(t);
-			t.SetupNeighbours();
+			RespawnTile(d.type, d.position, d.chunk);
 		}
 		tutorialTiles.Clear();
+	}
+
+	// A tile put back into a built chunk: it joins the chunk's tiles and its neighbours.
+	void RespawnTile(TileType type, Vector3 position, Chunk chunk)
+	{
+		Tile t = SpawnTile(type, position, chunk);
+		t.currentChunk = chunk;
+		chunk.spawnedTiles.Add(t);
+		t.SetupNeighbours();
 	}
 
 	#endregion
@@ -435,10 +441,7 @@ public class LM : MonoBehaviour
 				t.ClearNeighbours();
 				t.DestroyObject();
 				c.spawnedTiles.Remove(t);
-				Tile swapped = SpawnTile(type, t._transform.position, c);
-				swapped.currentChunk = c;
-				c.spawnedTiles.Add(swapped);
-				swapped.SetupNeighbours();
+				RespawnTile(type, t._transform.position, c);
 			}
 		}
 	}
