@@ -57,6 +57,18 @@ public class CardsTests {
 		Assert.Equal(new[]{ 1, 8, 14 }, Save.currentLoadout);
 	}
 
+	// The second run's gift tutorial: its Continue is refused during the tutorial's timer, then its arrow opens the gift.
+	[Fact]
+	public void GiftTutorial_GoesOnByItsArrowOnlyAfterItsTimer(){
+		NewGame(s => { s.NumRuns = 2; s.seenSwipeMovementTutorial = true; s.AddCardToDeck(Card(1).CreateData()); });
+		Do("wait 1");
+		Assert.Equal("the key is disabled", Commands.Execute("click Panel_Tutorial.OnClicked_Continue"));
+		Do("wait 5");
+		Assert.Equal("", Commands.Execute("click Panel_Tutorial.OnClicked_Continue"));
+		Do("wait 2");
+		Assert.Equal("Panel_GiftPackAward", UIContainer.currentContainer.name);
+	}
+
 	// Job 2: browse by swiping, filter to what can be equipped, cycle families.
 	[Fact]
 	public void Inventory_BrowseFilterAndCycleFamilies(){
