@@ -74,7 +74,7 @@ public static partial class Scene {
 		Panel<Panel_PracticePrompt>(canvas, p => p._root, false);
 		Panel_Tutorial tutorial = Panel<Panel_Tutorial>(canvas, t => t._root, false);
 		tutorial.digBotTutorialIcon.SetActive(false);
-		Keys<Panel_Tutorial>(tutorial, ("OnClicked_Continue", t => new Component[]{ t.continueKey, t.arrowGiftKey, t.arrowCardsKey }.FirstOrDefault(Commands.Pressable) ?? t.continueKey));
+		Keys<Panel_Tutorial>(tutorial, ("OnClicked_Continue", t => AnyPressable(t.continueKey, t.arrowGiftKey, t.arrowCardsKey)));
 		Panel_TutorialInGame inGame = UI<Panel_TutorialInGame>("Panel_TutorialInGame", canvas);
 		Nest(inGame, inGame.root);
 		Panel_FrameCounter fps = UI<Panel_FrameCounter>("Panel_FrameCounter", canvas);
@@ -94,7 +94,7 @@ public static partial class Scene {
 		arrows.buttonGoogle_Achievements.gameObject.name = "GoogleAchievements";
 		arrows.buttonGoogle_Leaderboards = Replace(arrows.buttonGoogle_Leaderboards, arrows.buttons.First(b => b.type == ArrowButtonType.LeaderboardsGP));
 		arrows.canvas.SetCanvas(false);
-		Keys<Panel_Stats>(Find<Panel_Stats>(), ("FocusOnThis", _ => new Component[]{ arrows.buttons[(int)ArrowButtonType.Stats].key, Find<Panel_GameOver>().buttonStats.transform }.FirstOrDefault(Commands.Pressable) ?? arrows.buttons[(int)ArrowButtonType.Stats].key));
+		Keys<Panel_Stats>(Find<Panel_Stats>(), ("FocusOnThis", _ => AnyPressable(arrows.buttons[(int)ArrowButtonType.Stats].key, Find<Panel_GameOver>().buttonStats.transform)));
 		Keys(Find<Panel_Digbots>(), ("FocusOnThis", arrows.buttons[(int)ArrowButtonType.Digbots].key));
 		Find<Panel_Settings>().buttonPrefab.text.gameObject.name = "row";
 		foreach(Type t in new[]{ typeof(Panel_Settings), typeof(Panel_NotificationRequest), typeof(Panel_ReplayKit), typeof(Panel_Stats), typeof(Panel_ConfirmPrompt), typeof(Panel_PracticePrompt), typeof(Panel_Tutorial) }){
@@ -113,6 +113,11 @@ public static partial class Scene {
 		if(keys.Length > 0) sb.AppendLine("buttons: " + keys);
 		UIArrowMenuController arrows = UIArrowMenuController.inst;
 		if(top == pre && arrows.canvas.alpha > 0f) sb.AppendLine("arrow menu: " + string.Join(" ", arrows.GetComponentsInChildren<UIArrowButton>().Where(b => b.canvas.alpha > 0f && Commands.Pressable(b.key)).Select(b => b.gameObject.name)));
+	}
+
+	// A method that several buttons lead to: the click goes through the first that can be pressed (else is refused by the first).
+	static Component AnyPressable(params Component[] keys){
+		return keys.FirstOrDefault(Commands.Pressable) ?? keys[0];
 	}
 
 	static AudioClip[] Clips(int n){
