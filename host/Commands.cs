@@ -113,7 +113,11 @@ public static class Commands {
 		object[] values = new object[parameters.Length];
 		for(int i = 0; i < parameters.Length; i++){
 			Type p = parameters[i].ParameterType;
-			values[i] = i >= args.Length ? parameters[i].DefaultValue : p.IsEnum ? Enum.Parse(p, args[i], true) : Convert.ChangeType(args[i], p, CultureInfo.InvariantCulture);
+			try{
+				values[i] = i >= args.Length ? parameters[i].DefaultValue : p.IsEnum ? Enum.Parse(p, args[i], true) : Convert.ChangeType(args[i], p, CultureInfo.InvariantCulture);
+			}catch(Exception e) when(e is FormatException || e is InvalidCastException || e is OverflowException || e is ArgumentException){
+				return "cannot read " + args[i] + " as " + p.Name;
+			}
 		}
 		object result;
 		try{

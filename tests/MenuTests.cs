@@ -98,6 +98,7 @@ public class MenuTests
 		string screen = Do("wait 0.1");
 		Assert.Contains("MUSIC 25%", screen);
 		Assert.Contains("EFFECTS OFF", screen);
+		Assert.Equal("cannot read five as Single", Commands.Execute("click UIAudioSlider#2.OnSliderChanged five"));
 		Assert.Equal(0.25f, MusicM.inst.musicSource.volume, 3);
 		int played = SM.inst.sfxSource.oneShots;
 		SM.inst.PlaySFX(SFXType.UI_TAP_START);
