@@ -30,6 +30,7 @@ public class Chunk : PooledObject
     public float[] avoidYs;
 
     Tile workerTile;
+    bool rootTileSkipped;
 
     public static Vector3[] neighborDirections = new Vector3[]
     {
@@ -125,6 +126,7 @@ public class Chunk : PooledObject
     IEnumerator SpawnTiles(params ChunkDataSet[] data)
     {
         workerTile = null;
+        rootTileSkipped = false;
 
         TileType tType = TileType.DestructibleMedium;
 
@@ -161,6 +163,8 @@ public class Chunk : PooledObject
 						yield return null;
 					}
 				}
+				else if (i == 0)
+					rootTileSkipped = true;
             }
         }
     }
@@ -206,7 +210,8 @@ public class Chunk : PooledObject
 
         int savedCount = 0;
         int raycastCount = 0;
-        int rootDataLength = rootChunk.tileData.Length;
+        // A root tile left unspawned shifts the spawned tiles against the root data: look every neighbour up by raycast then
+        int rootDataLength = rootTileSkipped ? 0 : rootChunk.tileData.Length;
 
         for (int i = 0; i < spawnedTilesCount; i++)
         {
@@ -293,7 +298,7 @@ public class Chunk : PooledObject
                                 if (tileJoins.Contains(hitTile) == false)
                                     tileJoins.Add(hitTile);
                             }
-                            else if (i >= rootChunk.tileData.Length)
+                            else if (i >= rootDataLength)
                             {
                                 if (t < 4)
                                     hitTile.neighbours[t + 4] = t1;

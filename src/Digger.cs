@@ -497,10 +497,10 @@ public class Digger : PooledObject
     {
         yield return null;
 
+        gameObject.SetActive(false);
+
         if (CM.inst.CheckEffectPosition(_transform.localPosition))
         {
-            gameObject.SetActive(false);
-
             // Create the dust effect if we can at this location
             if (deathObject != null)
                 LM.inst.InstantiatePooledObject(deathObject, _transform.localPosition, deathObject.transform.rotation);

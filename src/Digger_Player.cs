@@ -1404,7 +1404,7 @@ public sealed class Digger_Player : Digger
             }
         }
 
-        if (amount != 0 && d != null)
+        if (amount != 0 && d != null && d.BadGuy != null)
         {
             RegisterCardCallback(CardCallbackType.ReceiveCashFromKillingEnemy);
         }

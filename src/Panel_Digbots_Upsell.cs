@@ -75,6 +75,8 @@ public class Panel_Digbots_Upsell : UIContainer
 
     public void OnFinishedAd(bool success)
     {
+        if (!success)
+            return;
         DBM.inst.EmptyAllDigBots();
         GM.inst.currentSaveData.SetDigBotAdPeriod(GM.inst.currentShopInventory.timerDigBotAd);
         GM.inst.SaveGame(true, false);

@@ -68,6 +68,7 @@ public class Panel_DoubleGems : UIContainer {
     }
 
     void AdComplete(bool status) {
+        if (!status) return;
         lastResult = true;
         StartCoroutine(AnimateResult());
     }
@@ -94,6 +95,7 @@ public class Panel_DoubleGems : UIContainer {
             animatedDblGemsLabel.text = string.Format("{0:0}", startGems);
             yield return null;
         }
+        animatedDblGemsLabel.text = finalAmount.ToString();
 
         yield return new WaitForSeconds(0.1f);
 

@@ -28,7 +28,10 @@ public class Recorder : MonoBehaviour
 			nextFrame = Time.unscaledTime + 1f / framesPerSecond;
 			snapshots.Add(new Texture2D(width, height));
 			if (snapshots.Count > framesPerSecond * bufferSeconds)
+			{
+				Destroy(snapshots[0]);
 				snapshots.RemoveAt(0);
+			}
 		}
 	}
 
@@ -45,6 +48,7 @@ public class Recorder : MonoBehaviour
 
 	public void TakeScreenshot()
 	{
+		Destroy(screenshot);
 		screenshot = new Texture2D(width, height);
 		saved = false;
 	}

@@ -934,7 +934,7 @@ public class SaveData
 	
 	public void AddCoins(int amount)
 	{
-		coins = Mathf.Clamp(coins + amount, 0, MAX_COINS);
+		coins = (int)System.Math.Clamp((long)coins + amount, 0, MAX_COINS);
 		
 		if (LM.inst != null)
 		{
@@ -1132,7 +1132,7 @@ public class MinMaxAvgIntContainer
 	{
 		total += stat;
 		
-		if (min > stat || min == 0)
+		if (min > stat || count == 0)
 		{
 			min = stat;
 		}
@@ -1169,7 +1169,7 @@ public class MinMaxAvgFloatContainer
 	{
 		total += stat;
 		
-		if (min > stat || min == 0)
+		if (min > stat || count == 0)
 		{
 			min = stat;
 		}

@@ -43,7 +43,7 @@ public class TileTheme : ScriptableObject
 	{
 		if (tileType == TileType.Destructible)
 		{
-			level = Mathf.Clamp(level, 0, tileMeshesMedium.Length);
+			level = Mathf.Clamp(level, 0, tileMeshesMedium.Length - 1);
 			if (level > 0)
 			{
 				mf.mesh = tileMeshesMedium[level];
@@ -53,13 +53,13 @@ public class TileTheme : ScriptableObject
 		}
 		else if (tileType == TileType.DestructibleTough)
 		{
-			level = Mathf.Clamp(level, 0, tileMeshesTough.Length);
+			level = Mathf.Clamp(level, 0, tileMeshesTough.Length - 1);
 			if (level > 0)
 			{
 				mf.mesh = tileMeshesTough[level];
 			}
 			int index2 = GetIndex(Mathf.Abs(depth));
-			ren.material = baseTileMaterials_Tough[index2];
+			ren.material = baseTileMaterials_Tough[index2 % baseTileMaterials_Tough.Length];
 		}
 	}
 

@@ -37,6 +37,8 @@ public class UIGameOverState_BannerAd : UIGameOverState
     void AdCallback(bool status)
     {
         _root.SetActive(false);
+        if (!status)
+            return;
         GiftPack gp = new GiftPack();
         gp.type = GiftPackType.EndOfGameAd;
         gp.bonusCoins = 75;

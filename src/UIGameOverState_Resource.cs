@@ -49,7 +49,7 @@ public class UIGameOverState_Resource : UIGameOverState
 			t -= Time.deltaTime;
 			counter += coins * Time.deltaTime;
 			coinsText.text = string.Format("{0:0}", counter);
-			gemsText.text = string.Format("{0:0}", gems - counter / coins * (gems - save.leftOverGems));
+			gemsText.text = string.Format("{0:0}", gems - counter / Mathf.Max(coins, 1) * (gems - save.leftOverGems));
 			if (!fastForward)
 			{
 				yield return null;

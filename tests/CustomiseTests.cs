@@ -155,6 +155,9 @@ public class CustomiseTests
 		Panel_Digbots_Upsell.inst.FocusOnThis();
 		Do("click Panel_Digbots_Upsell.OnClicked_Upsell");
 		Assert.False(Save.autoBots);
+		UnityEngine.Advertisements.Advertisement.failNext = true;
+		Assert.Contains("panel: Panel_Digbots_Upsell", Do("click Panel_Digbots_Upsell.OnClicked_WatchAd", "wait 0.5"));
+		Assert.Equal(0, Save.botGemStore);
 		Assert.Contains("panel: Panel_Digbots", Do("click Panel_Digbots_Upsell.OnClicked_WatchAd", "wait 0.5"));
 		Assert.Equal(50, Save.botGemStore);
 		Assert.Contains("AUTO BUCKETS", Do("wait 1"));
@@ -192,6 +195,8 @@ public class CustomiseTests
 		string screen = Do("wait 3");
 		Assert.Contains("panel: Panel_DoubleGems", screen);
 		Assert.Contains("gemLabel: " + gems + " x 2 =", screen);
+		UnityEngine.Advertisements.Advertisement.failNext = true;
+		Assert.Contains("panel: Panel_DoubleGems", Do("click Panel_DoubleGems.OnClicked_OK", "wait 1"));
 		Assert.Contains("panel: Panel_GameOver", Do("click Panel_DoubleGems.OnClicked_Cancel", "wait 20"));
 		Assert.Equal(0, Panel_GameOver.inst.adBonusGems);
 		Assert.Equal(UIGameOverState_Resource.GemsToCoins(100 + gems, Digger_Player.PrimaryPlayer.level, out int left), Save.coins);

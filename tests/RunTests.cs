@@ -78,6 +78,21 @@ public class RunTests
 	}
 
 	[Fact]
+	public void APracticeChunkWithoutItsBombJoinsTheRightNeighbours()
+	{
+		Start();
+		LM.inst.practiceMode = true;
+		EngineLoop.Run(6f);
+		Chunk tutorial = LM.inst.spawnedChunks[1];
+		Assert.DoesNotContain(tutorial.spawnedTiles, t => t.tileType == TileType.DestructibleExplode);
+		Assert.Contains(tutorial.spawnedTiles, t => t.neighbours.Any(n => n != null));
+		foreach (Tile t in tutorial.spawnedTiles)
+			for (int d = 0; d < 8; d++)
+				if (t.neighbours[d] != null)
+					Assert.Equal(t.transform.position + (Vector3)(Vector2)Chunk.neighborDirections[d], t.neighbours[d].transform.position);
+	}
+
+	[Fact]
 	public void ABombDestroysTilesInItsRadiusAndChainsToTheNextBomb()
 	{
 		Boot(bestDepth: 0);

@@ -90,6 +90,33 @@ public class RunUITests
 	}
 
 	[Fact]
+	public void ATilesDamageAndDepthStayWithinItsThemesMeshesAndMaterials()
+	{
+		Boot();
+		Tile dirt = LM.inst.spawnedChunks[0].spawnedTiles.First(t => t.tileType == TileType.Destructible);
+		TileTheme theme = TM.inst.current;
+		theme.SetTile(TileType.Destructible, dirt._renderer, dirt._meshFilter, 5, 0f);
+		Assert.Same(theme.tileMeshesMedium[4], dirt._meshFilter.mesh);
+		theme.baseTileMaterial = theme.baseTileMaterial.Append(new Material(theme.baseTileMaterial[0])).ToArray();
+		theme.SetTile(TileType.DestructibleTough, dirt._renderer, dirt._meshFilter, 9, -70f);
+		Assert.Same(theme.tileMeshesTough[8], dirt._meshFilter.mesh);
+		Assert.Equal(theme.baseTileMaterials_Tough[0].name, dirt._renderer.sharedMaterial.name);
+	}
+
+	[Fact]
+	public void AGifRunKeepsOnlyItsLastSecondsOfFrames()
+	{
+		Boot();
+		Save.ShareMode = ShareMode.Gif;
+		Do("tap", "wait 1");
+		Recorder recorder = LM.inst.recorder;
+		Texture first = recorder.snapshots[0];
+		Do("wait 4");
+		Assert.Equal(45, recorder.snapshots.Count);
+		Assert.True(first == null);
+	}
+
+	[Fact]
 	public void GemsTurnIntoCoinsAtTheLevelsRateKeepingTheRemainder()
 	{
 		Assert.Equal(3, UIGameOverState_Resource.GemsToCoins(100, 1, out int left));
