@@ -610,7 +610,7 @@ public class CardM : MonoBehaviour
 				          {
 					if(a.timeUsedAllTime > b.timeUsedAllTime)
 						return -1;
-					return 1;
+					return a.timeUsedAllTime < b.timeUsedAllTime ? 1 : 0;
 				});
 			}
 		}

@@ -721,27 +721,27 @@ public class Panel_CardInventory : UIContainer {
             workingIndex = 0;
         }
         UICardSlot workingSlot = null;
-        int cardIndex = spawnedCardSlots.IndexOf(currentCard);
-        for (int i = 0; i < spawnedCardSlots.Count; i++)
+        int cardIndex = populatedCards.IndexOf(currentCard);
+        for (int i = 0; i < populatedCards.Count; i++)
         {
             cardIndex += direction;
             if (cardIndex < 0)
             {
-                cardIndex = spawnedCardSlots.Count - 1;
+                cardIndex = populatedCards.Count - 1;
             }
-            else if (cardIndex >= spawnedCardSlots.Count)
+            else if (cardIndex >= populatedCards.Count)
             {
                 cardIndex = 0;
             }
-            if (spawnedCardSlots[cardIndex].cachedCard.cardFamily == availableFamilies[workingIndex])
+            if (populatedCards[cardIndex].cachedCard.cardFamily == availableFamilies[workingIndex])
             {
-                workingSlot = spawnedCardSlots[cardIndex];
+                workingSlot = populatedCards[cardIndex];
                 break;
             }
         }
         if (workingSlot != null)
         {
-            float x = (float)spawnedCardSlots.IndexOf(workingSlot) * 150f;
+            float x = (float)populatedCards.IndexOf(workingSlot) * 150f;
             Go.to(inst.scrollingRect, 0.2f, new GoTweenConfig().anchoredPosition(new Vector2(0f - x, scrollingRect.anchoredPosition.y)));
         }
     }

@@ -36,6 +36,7 @@ public class Panel_CardSets : UIContainer
         }
         else
         {
+            StopAllCoroutines();
             _root.SetActive(true);
         }
     }

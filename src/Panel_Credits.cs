@@ -22,6 +22,7 @@ public class Panel_Credits : UIContainer
     {
         base.OnGainedFocus(reason);
 
+        StopAllCoroutines();
         _root.SetActive(true);
         Show(true);
     }

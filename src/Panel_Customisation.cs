@@ -148,6 +148,7 @@ public class Panel_Customisation : UIContainer
 
             UpdateSelected();
         }
+        StopAllCoroutines();
         _root.SetActive(true);
         Show(true);
         CM.inst.gameObject.SetActive(false);
@@ -417,7 +418,7 @@ public class Panel_Customisation : UIContainer
                 {
                     newPosX[1] = pos.x + moveMomentum[1] * swipeSpeed[1];
                 }
-                roundedPosX[1] = selectedIndex[1] * playerSpacing;
+                roundedPosX[1] = selectedIndex[1] * -playerSpacing;
                 if (Mathf.Abs(newPosX[1] - roundedPosX[1]) < 0.85f && moveMomentum[1] < swipeMargin)
                 {
                     newPosX[1] = roundedPosX[1];
@@ -455,7 +456,7 @@ public class Panel_Customisation : UIContainer
                 {
                     newPosX[0] = pos.x + moveMomentum[0] * swipeSpeed[0];
                 }
-                roundedPosX[0] = selectedIndex[0] * themeSpacing;
+                roundedPosX[0] = selectedIndex[0] * -themeSpacing;
                 if (Mathf.Abs(newPosX[0] - roundedPosX[0]) < 0.85f && moveMomentum[0] < swipeMargin)
                 {
                     newPosX[0] = roundedPosX[0];

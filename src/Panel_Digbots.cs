@@ -434,7 +434,7 @@ public class Panel_Digbots : UIContainer
 	float frameStep;
 	void UpdateCurrentBot(bool force = false)
 	{
-		if (frameStep > Time.time) return;
+		if (!force && frameStep > Time.time) return;
 
 		frameStep = Time.time + 0.25f;
 

@@ -46,6 +46,9 @@ public class Panel_Events : UIContainer
     if (reason == ContainerFocusReason.Initial) {
       /// select player
       selectedIndex = spawnedPlayerPreviews.IndexOf(spawnedPlayerPreviews.Find(p => p.skinType == GM.inst.currentSaveData.CurrentPlayerSkin));
+      if (GM.inst.currentSaveData.shuffleSkin) {
+        selectedIndex = spawnedPlayerPreviews.Count - 1;
+      }
 
       cachedIndex = -10;
       playerPreviewRoot.localPosition = new Vector3(selectedIndex * -playerSpacing, playerPreviewRoot.localPosition.y, playerPreviewRoot.localPosition.z);
@@ -289,7 +292,7 @@ public class Panel_Events : UIContainer
           newPosX = currentPos.x + moveMomentum * swipeSpeed[1];
         }
 
-        roundedPosX = selectedIndex * playerSpacing;
+        roundedPosX = selectedIndex * -playerSpacing;
 
         if (Mathf.Abs(newPosX - roundedPosX) < 0.85f && moveMomentum < swipeMargin) {
           newPosX = roundedPosX;

@@ -117,7 +117,6 @@ public class Panel_Missions : UIContainer
 						this.missionWidgets.Add(uimissionWidget);
 						uimissionContainer.widgets.Add(uimissionWidget);
 						b.y += uimissionWidget._rootTransform.rect.height + this.padding;
-						uimissionContainer.widgets.Add(uimissionWidget);
 					}
 					uimissionContainer._transform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, b.y + 60f);
 					num2 += Mathf.Abs(uimissionContainer._transform.rect.y);

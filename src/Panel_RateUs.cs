@@ -18,6 +18,7 @@ public class Panel_RateUs : UIContainer
     {
         base.OnGainedFocus(reason);
         _canvasGroup.alpha = 0f;
+        StopAllCoroutines();
         _root.SetActive(true);
         _canvasGroup.alphaTo(0.25f, 1f);
     }

@@ -93,6 +93,10 @@ public class SkinPreview : MonoBehaviour
 				break;
 			}
 		}
+		if ((Object)drillRoot == (Object)null)
+		{
+			return;
+		}
 		if (overridedrillRotationWhileSelected && state == PreviewState.Selected)
 		{
 			drillRoot.transform.localRotation = overrideRotationTransform.localRotation;

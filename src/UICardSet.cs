@@ -87,6 +87,7 @@ public class UICardSet : MonoBehaviour
     bool CanRestock()
     {
         CardData d = null;
+        bool expired = false;
 
         for (int i = 0; i < cachedSet.contents.Count; i++)
         {
@@ -96,10 +97,10 @@ public class UICardSet : MonoBehaviour
             if (d == null)
                 return false;
             else if (d.timeRemaining <= 0)
-                return true;
+                expired = true;
         }
 
-        return false;
+        return expired;
     }
 
     public void OnClicked_EquipSet()

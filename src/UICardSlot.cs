@@ -165,8 +165,8 @@ public class UICardSlot : MonoBehaviour, IPointerDownHandler
     {
         TimeSpan t = TimeSpan.FromSeconds(data.timeRemaining);
 
-        if (t.Hours > 0)
-            cardUsesText.text = string.Format("+{0}h", t.Hours);
+        if ((int)t.TotalHours > 0)
+            cardUsesText.text = string.Format("+{0}h", (int)t.TotalHours);
         else if ((t.Minutes > 0) && (t.Seconds == 0))
             cardUsesText.text = string.Format("{0}m", t.Minutes);
         else if (t.Minutes > 9)

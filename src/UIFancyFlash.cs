@@ -25,7 +25,7 @@ public class UIFancyFlash : MonoBehaviour
 			itemRect.localEulerAngles = Vector3.zero;
 			item.fillAmount = 0f;
 			isRunning = true;
-			StartCoroutine(FancyFlash());
+			StartCoroutine("FancyFlash");
 		}
 	}
 

@@ -49,6 +49,8 @@ public class UIShopWidget_AdWatchBonus : UIShopWidget
 
     void AdComplete(bool status)
     {
+        if (!status)
+            return;
         GM.inst.currentSaveData.LogShopEvent(ShopEvent.GemDoublerAd);
         GM.inst.currentSaveData.gemBonusExpires = GM.inst.GetNowTime().AddMinutes(GM.inst.currentShopInventory.gemD);
     }

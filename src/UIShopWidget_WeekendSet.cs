@@ -111,6 +111,8 @@ public class UIShopWidget_WeekendSet : UIShopWidget
 
     void OnFinishedAd(bool state)
     {   
+        if (!state)
+            return;
         GM.inst.currentSaveData.timesWatchedAdForWeekendDealThisWeekend++;
         GiftPack gift = new GiftPack();
         gift.type = GiftPackType.WeekendDeal;

@@ -83,6 +83,10 @@ public class CardsTests {
 		Assert.Equal(CardFamily.Shields, Panel_CardInventory.inst.currentCard.cachedCard.cardFamily);
 		Do("click Panel_CardInventory.OnClicked_CycleFamily 1", "wait 1");
 		Assert.Equal(CardFamily.Currency, Panel_CardInventory.inst.currentCard.cachedCard.cardFamily);
+		Panel_CardInventory.inst.OnClicked_CycleFamily(1);
+		Do("wait 1");
+		Assert.Equal(CardFamily.Shields, Panel_CardInventory.inst.currentCard.cachedCard.cardFamily);
+		Assert.InRange(Panel_CardInventory.inst.scrollingRect.anchoredPosition.x, -300f, 0f);
 	}
 
 	// Job 2: a drop on a slot equips the current card, a drop of a slotted card swaps, the loadout's remove button unequips.
@@ -270,6 +274,14 @@ public class CardsTests {
 		Assert.True(Save.IsAdTimeElapsed(AdTimerType.MediumCardPack, GM.inst.GetNowTime()));
 		Assert.False(Save.hasTimeDoubler || Save.vipPass || Save.hasEverBoughtHeroPack);
 		Assert.Single(Save.currentDeck);
+		UnityEngine.Advertisements.Advertisement.failNext = true;
+		Do("click UIShopWidget_AdWatchBonus.OnClicked_WatchAd", "wait 1");
+		Assert.False(Save.IsGemBonusActive());
+		UnityEngine.Advertisements.Advertisement.failNext = true;
+		Scene.Find<UIShopWidget_WeekendSet>().OnClickedWatchAd();
+		Do("wait 1");
+		Assert.Equal(0, Save.timesWatchedAdForWeekendDealThisWeekend);
+		Assert.True(Panel_Shop.inst.selected);
 		PurchasingTest.succeedNext = true;
 		Do("click UIShopWidget_LargePack.OnClickedGift_LargeIAP", "wait 1");
 		Assert.Equal("Panel_GiftPackAward", UIContainer.currentContainer.name);
