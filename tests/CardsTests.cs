@@ -40,7 +40,7 @@ public class CardsTests {
 
 	static Card Card(int id) => CardM.inst.GetCard(id);
 
-	// Job 1: the menu's gift reveals the scripted first pack a card a tap, and the cards are in the save.
+	// The menu's gift reveals the scripted first pack a card a tap, and the cards are in the save.
 	[Fact]
 	public void FreeGift_RevealsCardsOneAtATime_AndSavesThem(){
 		string folder = Directory.CreateTempSubdirectory("digby").FullName;
@@ -69,7 +69,7 @@ public class CardsTests {
 		Assert.Equal("Panel_GiftPackAward", UIContainer.currentContainer.name);
 	}
 
-	// Job 2: browse by swiping, filter to what can be equipped, cycle families.
+	// Browse by swiping, filter to what can be equipped, cycle families.
 	[Fact]
 	public void Inventory_BrowseFilterAndCycleFamilies(){
 		NewGame(s => Player(0, new[]{ 1, 8, 9, 14 }, new[]{ 1 }));
@@ -89,7 +89,7 @@ public class CardsTests {
 		Assert.InRange(Panel_CardInventory.inst.scrollingRect.anchoredPosition.x, -300f, 0f);
 	}
 
-	// Job 2: a drop on a slot equips the current card, a drop of a slotted card swaps, the loadout's remove button unequips.
+	// A drop on a slot equips the current card, a drop of a slotted card swaps, the loadout's remove button unequips.
 	[Fact]
 	public void Inventory_EquipSwapAndUnequip(){
 		NewGame(s => Player(0, new[]{ 1, 8 }));
@@ -106,7 +106,7 @@ public class CardsTests {
 		Assert.Equal(new[]{ -1, -1, -1 }, Save.currentLoadout);
 	}
 
-	// Job 2: dragging a card up sells it for coins by its time and rarity.
+	// Dragging a card up sells it for coins by its time and rarity.
 	[Fact]
 	public void Inventory_SwipeUpSellsTheCard(){
 		NewGame(s => Player(0, new[]{ 1 }));
@@ -115,7 +115,7 @@ public class CardsTests {
 		Assert.Equal(15, Save.coins);
 	}
 
-	// Job 2: a tap with empty loadout slots and cards to fill them opens the forced pick; once they are full the run starts with them in use.
+	// A tap with empty loadout slots and cards to fill them opens the forced pick; once they are full the run starts with them in use.
 	[Fact]
 	public void ForcedPick_FillsTheEmptySlotsBeforeTheRun(){
 		NewGame(s => Player(0, new[]{ 1, 8, 14, 20 }, new[]{ -1, 9 }));
@@ -132,7 +132,7 @@ public class CardsTests {
 		Assert.Equal(0f, UICardSlotManager.inst.canvas.alpha);
 	}
 
-	// Job 3: a tile swap reaches the chunks that the menu built before the run's bonuses were known.
+	// A tile swap reaches the chunks that the menu built before the run's bonuses were known.
 	[Fact]
 	public void Run_TileSwapReachesTheMenusChunks(){
 		NewGame(s => Player(0, new[]{ 29 }, new[]{ 29 }));
@@ -142,7 +142,7 @@ public class CardsTests {
 		Assert.Equal(0, Lava());
 	}
 
-	// Job 3: the loadout's bar shows in the run, the headstart card drills down, the lava shield revives the player.
+	// The loadout's bar shows in the run, the headstart card drills down, the lava shield revives the player.
 	[Fact]
 	public void Run_HeadstartAndShieldCardsPlay(){
 		NewGame(s => Player(0, new[]{ 8, 4, 20 }, new[]{ 8, 4, 20 }));
@@ -159,7 +159,7 @@ public class CardsTests {
 		Assert.Equal(LevelState.Playing, LM.inst.currentState);
 	}
 
-	// Job 3: the run's time comes off the cards; the one that ran out dissolves on the menu and is recharged for coins.
+	// The run's time comes off the cards; the one that ran out dissolves on the menu and is recharged for coins.
 	[Fact]
 	public void Run_CardTimeIsSpent_AndAnExpiredCardIsRecharged(){
 		NewGame(s => { Player(100, new[]{ 8, 1, 20 }, new[]{ 8, 1, 20 }); s.GetCardData(1).timeRemaining = 2f; s.cashStat.LogStat(1000); });
@@ -179,7 +179,7 @@ public class CardsTests {
 		Assert.False(UICardSlotManager.inst.isDiscarding);
 	}
 
-	// Job 4: a set is equipped, restocked when a card ran out, and the sets panel opens the shop at the featured set.
+	// A set is equipped, restocked when a card ran out, and the sets panel opens the shop at the featured set.
 	[Fact]
 	public void CardSets_EquipRestockAndOpenShop(){
 		NewGame(s => { Player(1000, new[]{ 8, 9, 13 }); s.purchasedSets.Add(new CardSetData{ id = 1, timesPurchased = 1 }); });
@@ -201,7 +201,7 @@ public class CardsTests {
 		Assert.Equal(1, Panel_Shop.inst.lastView);
 	}
 
-	// Job 5: the featured card costs more each time it is bought today, and can't be bought without the coins.
+	// The featured card costs more each time it is bought today, and can't be bought without the coins.
 	[Fact]
 	public void Shop_FeaturedCardPriceRises_AndTooFewCoinsIsRefused(){
 		NewGame(s => Player(60, new int[0]));
@@ -218,7 +218,7 @@ public class CardsTests {
 		Assert.Equal(35, Save.coins);
 	}
 
-	// Job 5: the medium pack for an ad (six cards), the gem doubler for an ad, the free gift and its timer.
+	// The medium pack for an ad (six cards), the gem doubler for an ad, the free gift and its timer.
 	[Fact]
 	public void Shop_AdPacksGemDoublerAndFreeGift(){
 		NewGame(s => Player(0, new[]{ 1 }));
@@ -235,7 +235,7 @@ public class CardsTests {
 		Assert.True(Scene.Find<UIShopWidget_FreeGift>().freeGiftKey.disabled);
 	}
 
-	// Job 5: the featured set and the large pack for coins; the weekend set for coins at the weekend, its progress on weekdays.
+	// The featured set and the large pack for coins; the weekend set for coins at the weekend, its progress on weekdays.
 	[Fact]
 	public void Shop_FeaturedSetLargePackAndWeekendSet(){
 		NewGame(s => { Player(2000, new[]{ 1, 8, 14 }, new[]{ 1, 8, 14 }); s.timeSpentPlayingWithFullSlots = 2000f; s.GetCardData(14).timeUsedThisWeek = 60f; });
@@ -264,7 +264,7 @@ public class CardsTests {
 		Assert.Equal(new[]{ 14, 1, 8 }, Save.currentWeekendDealCards);
 	}
 
-	// Job 5 and the purchase gate: the real-money buys end unpaid and grant nothing, a failed ad grants nothing; a paid one opens the Heroes Chest.
+	// The purchase gate: the real-money buys end unpaid and grant nothing, a failed ad grants nothing; a paid one opens the Heroes Chest.
 	[Fact]
 	public void Shop_RealMoneyPurchasesEndUnpaid(){
 		NewGame(s => Player(0, new[]{ 1 }));

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static Game;
 
-// Issue 6: customisation, event skins, digbots, missions and double gems, through the scene the start builds and the typed commands.
+// Customisation, event skins, digbots, missions and double gems, through the scene the start builds and the typed commands.
 public class CustomiseTests
 {
 

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static Game;
 
-// Issue 3: boot, menu, panels, input and the save, through the scene the start builds and the typed commands.
+// Boot, menu, panels, input and the save, through the scene the start builds and the typed commands.
 public class MenuTests
 {
 

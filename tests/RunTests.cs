@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static Game;
 
-// Issue 4 (run core): a run from the menu's tap, its hazards and death, the first play; then the rules they rest on.
+// The run core: a run from the menu's tap, its hazards and death, the first play; then the rules they rest on.
 public class RunTests
 {
 	static Digger_Player Player => Digger_Player.PrimaryPlayer;

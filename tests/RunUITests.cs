@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static Game;
 
-// Issue 4 (themes, HUD, game over): the game over's widgets and the way back to the menu, re-theming a run; then the gems-to-coins rule.
+// Themes, HUD and game over: the game over's widgets and the way back to the menu, re-theming a run; then the gems-to-coins rule.
 public class RunUITests
 {
 	static Digger_Player Player => Digger_Player.PrimaryPlayer;
