@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -43,7 +42,7 @@ public class CardsTests {
 	// The menu's gift reveals the scripted first pack a card a tap, and the cards are in the save.
 	[Fact]
 	public void FreeGift_RevealsCardsOneAtATime_AndSavesThem(){
-		string folder = Directory.CreateTempSubdirectory("digby").FullName;
+		string folder = NewFolder();
 		NewGame(s => s.NumRuns = 3, folder);
 		Do("click Panel_PreGame.OnClickedGift", "wait 1");
 		Assert.Equal("Panel_GiftPackAward", UIContainer.currentContainer.name);
@@ -353,7 +352,7 @@ public class CardsTests {
 	// Rule: on a new day the shop serves a set not yet served and two featured cards, and today's buys start over; the same day keeps them.
 	[Fact]
 	public void DailyRotation_ServesANewSetAndTwoCards(){
-		string folder = Directory.CreateTempSubdirectory("digby").FullName;
+		string folder = NewFolder();
 		NewGame(s => { Player(0, new int[0]); s.servedSets.AddRange(new[]{ 1, 2, 3, 4, 5 }); s.timesCurrentSetPurchasedToday = 3; s.SetTimesFeaturedCardPurchasedToday(0, 2); s.SetLastShopRefreshTime(GM.inst.GetNowTime().AddDays(-1)); }, folder);
 		Assert.Equal(6, CardM.inst.todaysSet.setId);
 		Assert.Equal(6, Save.currentSet);
