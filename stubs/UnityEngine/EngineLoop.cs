@@ -96,7 +96,6 @@ namespace UnityEngine
 		internal static void Register(MonoBehaviour mb)
 		{
 			mb.msgs = Msgs.For(mb.GetType());
-			mb.registered = true;
 			behaviours.Add(mb);
 		}
 		internal static void Wake(MonoBehaviour mb)

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public class MonoBehaviour : Behaviour
 	{
-		internal bool awoken, started, enNotified, registered;
+		internal bool awoken, started, enNotified;
 		internal EngineLoop.Msgs msgs;
 		internal List<Coroutine> routines;
 
