@@ -53,9 +53,7 @@ namespace UnityEngine
 		public void SetSizeWithCurrentAnchors(Axis axis, float size)
 		{
 			int i = (int)axis;
-			var s = sd;
-			s[i] = size - ParentSize[i] * (aMax[i] - aMin[i]);
-			sd = s;
+			sd[i] = size - ParentSize[i] * (aMax[i] - aMin[i]);
 		}
 		public void GetLocalCorners(Vector3[] corners)
 		{
