@@ -1,4 +1,3 @@
-using GoKitTween;
 using System.Collections;
 using System.Collections.Generic;
 using Tacticsoft;
