@@ -381,18 +381,18 @@ public sealed class Digger_Player : Digger
 
     private void UpdateDepth()
     {
-        int num = (int)bestDepth;
+        int previousBestDepth = (int)bestDepth;
         curDepth = Mathf.Round(LM.inst.DepthCalculationPoint.y - _transform.position.y);
         bestDepth = Mathf.Clamp(Mathf.Max(bestDepth, curDepth), 0f, float.MaxValue);
-        if (num != (int)bestDepth)
+        if (previousBestDepth != (int)bestDepth)
         {
-            currentDepthTotal += (int)bestDepth - num;
-            currentDepthTotalAll += (int)bestDepth - num;
-            int num2 = Mathf.RoundToInt((float)Mathf.RoundToInt(bestDepth / 15f));
-            if (num2 != lastEscalation && num2 > 0)
+            currentDepthTotal += (int)bestDepth - previousBestDepth;
+            currentDepthTotalAll += (int)bestDepth - previousBestDepth;
+            int escalation = Mathf.RoundToInt((float)Mathf.RoundToInt(bestDepth / 15f));
+            if (escalation != lastEscalation && escalation > 0)
             {
-                lastEscalation = num2;
-                MusicM.inst.SetEscalation(num2, false);
+                lastEscalation = escalation;
+                MusicM.inst.SetEscalation(escalation, false);
             }
             if (CardM.inst.currentCardBonusInfo.gemsPerMetre != 0)
             {
@@ -410,8 +410,8 @@ public sealed class Digger_Player : Digger
                 levelled = true;
                 Debug.LogWarning($"PLayer is now level {level}");
                 LM.inst.nextLevelDisplay.Trigger(); // Animate nextLevel UI and such
-                int num3 = (int)LM.inst.DepthCalculationPoint.y - (int)bestDepth - levelCost;
-                LM.inst.SetNextLevelMarker(num3, level + 1);
+                int nextLevelY = (int)LM.inst.DepthCalculationPoint.y - (int)bestDepth - levelCost;
+                LM.inst.SetNextLevelMarker(nextLevelY, level + 1);
                 SM.inst.PlaySFX(SFXType.PLAYER_LEVELUP, default(Vector3));
             }
             InGameHUD.inst.UpdateDepth((int)bestDepth);
@@ -515,32 +515,32 @@ public sealed class Digger_Player : Digger
                 {
                     if (CanSwipe())
                     {
-                        float num2 = Mathf.Max(new float[]
+                        float largestComponent = Mathf.Max(new float[]
                                 {
                                     currentJoystickDiff.x,
                                     -currentJoystickDiff.x,
                                     currentJoystickDiff.y,
                                     -currentJoystickDiff.y
                                 });
-                        if (num2 == currentJoystickDiff.y)
+                        if (largestComponent == currentJoystickDiff.y)
                         {
                             overrideDirection = DiggerMoveDirection.Up;
                         }
                         else
                         {
-                            if (num2 == -currentJoystickDiff.y)
+                            if (largestComponent == -currentJoystickDiff.y)
                             {
                                 overrideDirection = DiggerMoveDirection.Down;
                             }
                             else
                             {
-                                if (num2 == currentJoystickDiff.x)
+                                if (largestComponent == currentJoystickDiff.x)
                                 {
                                     overrideDirection = DiggerMoveDirection.Right;
                                 }
                                 else
                                 {
-                                    if (num2 == -currentJoystickDiff.x)
+                                    if (largestComponent == -currentJoystickDiff.x)
                                     {
                                         overrideDirection = DiggerMoveDirection.Left;
                                     }
@@ -583,32 +583,32 @@ public sealed class Digger_Player : Digger
             if (CanSwipe() && !Input.GetMouseButton(1))
             {
                 DiggerMoveDirection diggerMoveDirection = DiggerMoveDirection.None;
-                float num3 = Mathf.Max(new float[]
+                float largestComponent = Mathf.Max(new float[]
                 {
                     currentJoystickDiff.x,
                     -currentJoystickDiff.x,
                     currentJoystickDiff.y,
                     -currentJoystickDiff.y
                 });
-                if (num3 == currentJoystickDiff.y)
+                if (largestComponent == currentJoystickDiff.y)
                 {
                     diggerMoveDirection = DiggerMoveDirection.Up;
                 }
                 else
                 {
-                    if (num3 == -currentJoystickDiff.y)
+                    if (largestComponent == -currentJoystickDiff.y)
                     {
                         diggerMoveDirection = DiggerMoveDirection.Down;
                     }
                     else
                     {
-                        if (num3 == currentJoystickDiff.x)
+                        if (largestComponent == currentJoystickDiff.x)
                         {
                             diggerMoveDirection = DiggerMoveDirection.Right;
                         }
                         else
                         {
-                            if (num3 == -currentJoystickDiff.x)
+                            if (largestComponent == -currentJoystickDiff.x)
                             {
                                 diggerMoveDirection = DiggerMoveDirection.Left;
                             }
@@ -1250,8 +1250,8 @@ public sealed class Digger_Player : Digger
             return;
         }
 
-        Tile tile2;
-        if (Tile_Explode.IsATileExplodingByPlayer(out tile2))
+        Tile explodingTile;
+        if (Tile_Explode.IsATileExplodingByPlayer(out explodingTile))
         {
             this.gameObject.SetActive(true);
             StartCoroutine(WaitForBombs());
@@ -1413,36 +1413,36 @@ public sealed class Digger_Player : Digger
             return;
         }
 
-        bool flag = true;
+        bool onScreen = true;
         if (t != null)
         {
-            flag = CM.inst.CheckEffectPosition(t._transform.position);
+            onScreen = CM.inst.CheckEffectPosition(t._transform.position);
         }
         else if (d != null)
         {
-            flag = CM.inst.CheckEffectPosition(d._transform.position);
+            onScreen = CM.inst.CheckEffectPosition(d._transform.position);
         }
 
         amount = (int)(amount * CardM.inst.currentCardBonusInfo.cashMultiplier);
-        if (flag)
+        if (onScreen)
         {
             cashQueue.Add(amount);
-            int num = Mathf.Clamp(Mathf.RoundToInt((float)(amount / 5)), 1, 100);
+            int gemCount = Mathf.Clamp(Mathf.RoundToInt((float)(amount / 5)), 1, 100);
             if (t != null)
             {
                 Panel_TextPopup.inst.DeployPopup(t._transform.position, string.Format("+{0}", amount), Color.white, 1f, 0.5f, 30);
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < gemCount; i++)
                 {
-                    float num2 = UnityEngine.Random.Range(0.2f, 1f);
-                    Panel_TextPopup.inst.DeployGem(t._transform.position + UnityEngine.Random.onUnitSphere * num2, (reason == KillReason.Explosion) ? t.explosionInfo.source : t._transform.position);
+                    float spread = UnityEngine.Random.Range(0.2f, 1f);
+                    Panel_TextPopup.inst.DeployGem(t._transform.position + UnityEngine.Random.onUnitSphere * spread, (reason == KillReason.Explosion) ? t.explosionInfo.source : t._transform.position);
                 }
                 return;
             }
             Panel_TextPopup.inst.DeployPopup(d._transform.position, string.Format("+{0}", amount), Color.red, 1f, 0.5f, 30);
-            for (int j = 0; j < num; j++)
+            for (int j = 0; j < gemCount; j++)
             {
-                float num4 = UnityEngine.Random.Range(0.2f, 1f);
-                Panel_TextPopup.inst.DeployGem(d._transform.position + UnityEngine.Random.onUnitSphere * num4, d._transform.position);
+                float spread = UnityEngine.Random.Range(0.2f, 1f);
+                Panel_TextPopup.inst.DeployGem(d._transform.position + UnityEngine.Random.onUnitSphere * spread, d._transform.position);
             }
             return;
         }
@@ -1482,12 +1482,12 @@ public sealed class Digger_Player : Digger
 
     protected override void UpdateAnimator()
     {
-        bool flag = moving;
-        bool flag2 = IsCollidingWithSomethingSolid;
-        if (flag2 && currentTile != null && currentTile.tileType == TileType.InvincibleVisible)
+        bool running = moving;
+        bool drilling = IsCollidingWithSomethingSolid;
+        if (drilling && currentTile != null && currentTile.tileType == TileType.InvincibleVisible)
         {
-            flag2 = false;
-            flag = false;
+            drilling = false;
+            running = false;
         }
         if (animator != null && animator.isActiveAndEnabled)
         {
@@ -1499,13 +1499,13 @@ public sealed class Digger_Player : Digger
             switch (currentMoveDirection)
             {
                 case DiggerMoveDirection.Up:
-                    if (flag2)
+                    if (drilling)
                     {
                         CrossfadeAnimation(anim_DigU, 0.1f);
                     }
                     else
                     {
-                        if (flag || Time.time < lastMoveEnded + MoveToIdleDelay)
+                        if (running || Time.time < lastMoveEnded + MoveToIdleDelay)
                         {
                             CrossfadeAnimation(anim_RunU, 0.1f);
                         }
@@ -1523,13 +1523,13 @@ public sealed class Digger_Player : Digger
                     }
                     break;
                 case DiggerMoveDirection.Down:
-                    if (flag2)
+                    if (drilling)
                     {
                         CrossfadeAnimation(anim_DigD, 0.1f);
                     }
                     else
                     {
-                        if (flag || Time.time < lastMoveEnded + MoveToIdleDelay)
+                        if (running || Time.time < lastMoveEnded + MoveToIdleDelay)
                         {
                             CrossfadeAnimation(anim_RunD, 0.1f);
                         }
@@ -1547,13 +1547,13 @@ public sealed class Digger_Player : Digger
                     }
                     break;
                 case DiggerMoveDirection.Left:
-                    if (flag2)
+                    if (drilling)
                     {
                         CrossfadeAnimation(anim_DigL, 0.1f);
                     }
                     else
                     {
-                        if (flag || Time.time < lastMoveEnded + MoveToIdleDelay)
+                        if (running || Time.time < lastMoveEnded + MoveToIdleDelay)
                         {
                             CrossfadeAnimation(anim_RunL, 0.1f);
                         }
@@ -1571,13 +1571,13 @@ public sealed class Digger_Player : Digger
                     }
                     break;
                 case DiggerMoveDirection.Right:
-                    if (flag2)
+                    if (drilling)
                     {
                         CrossfadeAnimation(anim_DigR, 0.1f);
                     }
                     else
                     {
-                        if (flag || Time.time < lastMoveEnded + MoveToIdleDelay)
+                        if (running || Time.time < lastMoveEnded + MoveToIdleDelay)
                         {
                             CrossfadeAnimation(anim_RunR, 0.1f);
                         }
@@ -1598,8 +1598,8 @@ public sealed class Digger_Player : Digger
         }
         if (drillTransform != null)
         {
-            drillTransform.Rotate(Vector3.forward, (flag2 ? (drillRotateSpeed * 2f) : drillRotateSpeed) * Time.deltaTime, Space.Self);
-            if (flag2 && Time.time > nextParticle)
+            drillTransform.Rotate(Vector3.forward, (drilling ? (drillRotateSpeed * 2f) : drillRotateSpeed) * Time.deltaTime, Space.Self);
+            if (drilling && Time.time > nextParticle)
             {
                 drillParticles.Emit(1);
                 nextParticle = Time.time + 0.01f;
@@ -1607,7 +1607,7 @@ public sealed class Digger_Player : Digger
             }
             if (!isDead)
             {
-                SM.inst.PlayDrill(flag2 ? 1 : 0);
+                SM.inst.PlayDrill(drilling ? 1 : 0);
             }
             else
             {
@@ -1640,22 +1640,22 @@ public sealed class Digger_Player : Digger
 
     public StatScreen_StatContainer GenerateStats()
     {
-        StatScreen_StatContainer statScreen_StatContainer = new StatScreen_StatContainer();
-        statScreen_StatContainer.killReasons = new StatContainer();
-        statScreen_StatContainer.killReasons.Add((int)cachedDeathReason, 1);
-        statScreen_StatContainer.killedByDiggers = new StatContainer();
+        StatScreen_StatContainer stats = new StatScreen_StatContainer();
+        stats.killReasons = new StatContainer();
+        stats.killReasons.Add((int)cachedDeathReason, 1);
+        stats.killedByDiggers = new StatContainer();
         if (cachedDeathBy != null && cachedDeathBy.BadGuy != null)
         {
-            statScreen_StatContainer.killedByDiggers.Add((int)cachedDeathBy.BadGuy.badGuyType, 1);
+            stats.killedByDiggers.Add((int)cachedDeathBy.BadGuy.badGuyType, 1);
         }
-        statScreen_StatContainer.enemiesKilled = enemiesKilled;
-        statScreen_StatContainer.miscellaneousEvents = miscellaneousEvents;
-        statScreen_StatContainer.tilesDrilled = tilesDrilled;
-        statScreen_StatContainer.tilesExploded = tilesExploded;
-        statScreen_StatContainer.cashStat.total = cashEarned;
-        statScreen_StatContainer.depthStat.total = (int)bestDepth;
-        statScreen_StatContainer.timeStat.total = timePlayed;
-        return statScreen_StatContainer;
+        stats.enemiesKilled = enemiesKilled;
+        stats.miscellaneousEvents = miscellaneousEvents;
+        stats.tilesDrilled = tilesDrilled;
+        stats.tilesExploded = tilesExploded;
+        stats.cashStat.total = cashEarned;
+        stats.depthStat.total = (int)bestDepth;
+        stats.timeStat.total = timePlayed;
+        return stats;
     }
 
     public void OnPauseMenuClosed()
