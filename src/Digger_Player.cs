@@ -194,7 +194,7 @@ public sealed class Digger_Player : Digger
                 Move(DiggerMoveDirection.Down);
                 if (IsCollidingWithSomethingSolid)
                 {
-                    Tile tile = ((Component)currentTile._transform.parent).GetComponent<Tile>();
+                    Tile tile = currentTile._transform.parent.GetComponent<Tile>();
                     if (tile != null)
                     {
                         tile.DestroyTile(null, KillReason.Digger);
@@ -228,7 +228,7 @@ public sealed class Digger_Player : Digger
                         Move(DiggerMoveDirection.Down);
                         if (IsCollidingWithSomethingSolid)
                         {
-                            Tile tile = ((Component)currentTile._transform.parent).GetComponent<Tile>();
+                            Tile tile = currentTile._transform.parent.GetComponent<Tile>();
                             if (tile != null)
                             {
                                 tile.DestroyTile(this, KillReason.Digger);
@@ -253,7 +253,7 @@ public sealed class Digger_Player : Digger
                 }
                 else
                 {
-                    delayBetweenAutoMoves = (delayMax);
+                    delayBetweenAutoMoves = delayMax;
                 }
                 UpdateDepth();
                 if (CardM.inst.currentCardBonusInfo.sloMoOnCaveIn)
@@ -313,7 +313,7 @@ public sealed class Digger_Player : Digger
     {
         startDepthTotalAll = (currentDepthTotal = (currentDepthTotalAll = GM.inst.currentSaveData.currentDepthTotal));
         level = GM.inst.currentSaveData.level;
-        levelCost = LM.inst.levelCost = Mathf.RoundToInt(100f * Mathf.Pow(1.25f, (float)level));
+        levelCost = LM.inst.levelCost = Mathf.RoundToInt(baseLevelCost * Mathf.Pow(1.25f, level));
         beatBestDepth = false;
         levelled = false;
     }
@@ -388,7 +388,7 @@ public sealed class Digger_Player : Digger
         {
             currentDepthTotal += (int)bestDepth - previousBestDepth;
             currentDepthTotalAll += (int)bestDepth - previousBestDepth;
-            int escalation = Mathf.RoundToInt((float)Mathf.RoundToInt(bestDepth / 15f));
+            int escalation = Mathf.RoundToInt(bestDepth / 15f);
             if (escalation != lastEscalation && escalation > 0)
             {
                 lastEscalation = escalation;
@@ -429,7 +429,7 @@ public sealed class Digger_Player : Digger
     public void UpdatePlayerLevel()
     {
         level++;
-        levelCost = LM.inst.levelCost = Mathf.RoundToInt(baseLevelCost * Mathf.Pow(1.25f, (float)level));
+        levelCost = LM.inst.levelCost = Mathf.RoundToInt(baseLevelCost * Mathf.Pow(1.25f, level));
         InGameHUD.inst.UpdateLevel();
     }
 
@@ -792,7 +792,7 @@ public sealed class Digger_Player : Digger
             {
                 activeBet.progress += drilledBlocks;
             }
-            if (activeBet.progress >= (float)activeBet.card.RequiredAmount)
+            if (activeBet.progress >= activeBet.card.RequiredAmount)
             {
                 activeBet.progress -= activeBet.card.RequiredAmount;
                 num += activeBet.card.betReward;
@@ -1427,7 +1427,7 @@ public sealed class Digger_Player : Digger
         if (onScreen)
         {
             cashQueue.Add(amount);
-            int gemCount = Mathf.Clamp(Mathf.RoundToInt((float)(amount / 5)), 1, 100);
+            int gemCount = Mathf.Clamp(Mathf.RoundToInt(amount / 5), 1, 100);
             if (t != null)
             {
                 Panel_TextPopup.inst.DeployPopup(t._transform.position, string.Format("+{0}", amount), Color.white, 1f, 0.5f, 30);
