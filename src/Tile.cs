@@ -152,16 +152,16 @@ public class Tile : PooledObject
 			PooledObject pooledObject = LM.inst.InstantiatePooledObject(deathEffect, _transform.position, deathEffect.transform.rotation);
 			if (tileType == TileType.Destructible || tileType == TileType.DestructibleTough)
 			{
-				ParticleKill component = pooledObject.GetComponent<ParticleKill>();
-				if (component != null)
+				ParticleKill particleKill = pooledObject.GetComponent<ParticleKill>();
+				if (particleKill != null)
 				{
 					if (tileType == TileType.Destructible)
 					{
-						component._particleSystem.startColor = _renderer.sharedMaterial.GetColor("_EdgeColour");
+						particleKill._particleSystem.startColor = _renderer.sharedMaterial.GetColor("_EdgeColour");
 					}
 					else
 					{
-						component._particleSystem.startColor = TM.inst.themeItems[currentThemeIndex].theme.baseTileMaterial_Tough.GetColor("_EdgeColour");
+						particleKill._particleSystem.startColor = TM.inst.themeItems[currentThemeIndex].theme.baseTileMaterial_Tough.GetColor("_EdgeColour");
 					}
 				}
 			}
@@ -235,7 +235,7 @@ public class Tile : PooledObject
 	public void SetupNeighbours()
 	{
 		ClearNeighbours();
-		bool flag = false;
+		bool foundNeighbour = false;
 		Tile tile = null;
 		for (int i = 0; i < Chunk.neighborDirections.Length; i++)
 		{
@@ -246,7 +246,7 @@ public class Tile : PooledObject
 				tile = hitInfo.collider.GetComponent<Tile>();
 				if (tile != null && tileType == tile.tileType && _renderer.sharedMaterial == tile._renderer.sharedMaterial)
 				{
-					flag = true;
+					foundNeighbour = true;
 					neighbours[i] = tile;
 					if (i < 4)
 					{
@@ -260,7 +260,7 @@ public class Tile : PooledObject
 				}
 			}
 		}
-		if (flag)
+		if (foundNeighbour)
 		{
 			UpdateNeighborVisual();
 		}

@@ -58,18 +58,18 @@ public class TileTheme : ScriptableObject
 			{
 				mf.mesh = tileMeshesTough[level];
 			}
-			int index2 = GetIndex(Mathf.Abs(depth));
-			ren.material = baseTileMaterials_Tough[index2 % baseTileMaterials_Tough.Length];
+			int index = GetIndex(Mathf.Abs(depth));
+			ren.material = baseTileMaterials_Tough[index % baseTileMaterials_Tough.Length];
 		}
 	}
 
 	private int GetIndex(float depth)
 	{
-		int num = 30;
+		int bandDepth = 30;
 		int result = 0;
 		for (int i = 1; i < 10000; i++)
 		{
-			if (depth < (float)(num * i))
+			if (depth < (float)(bandDepth * i))
 			{
 				return result;
 			}

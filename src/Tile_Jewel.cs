@@ -9,8 +9,8 @@ public class Tile_Jewel : Tile_Destructible
 		base.OnRemovedFromPool();
 		if (rotator != null)
 		{
-			float num = 180f + Random.Range(-25f, 25f);
-			rotator.localEulerAngles = new Vector3(0f, num, 0f);
+			float angle = 180f + Random.Range(-25f, 25f);
+			rotator.localEulerAngles = new Vector3(0f, angle, 0f);
 		}
 	}
 }

@@ -27,16 +27,16 @@ public class Tile_Kill : Tile
 	{
 		get
 		{
-			float num = Mathf.Abs(_transform.position.y);
-			if (num < 100f)
+			float depth = Mathf.Abs(_transform.position.y);
+			if (depth < 100f)
 			{
 				return 999f;
 			}
-			if (num >= 100f && num < 200f)
+			if (depth >= 100f && depth < 200f)
 			{
 				return 50f;
 			}
-			if (num >= 200f || num < 200f)
+			if (depth >= 200f || depth < 200f)
 			{
 				return 25f;
 			}
