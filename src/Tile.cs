@@ -72,7 +72,7 @@ public class Tile : PooledObject
 			{
 				if (neighbours[i] != null)
 				{
-					neighborCost += Mathf.RoundToInt(Mathf.Pow(2f, (float)i));
+					neighborCost += Mathf.RoundToInt(Mathf.Pow(2f, i));
 				}
 			}
 			if (_meshFilter != null)

@@ -69,7 +69,7 @@ public class TileTheme : ScriptableObject
 		int result = 0;
 		for (int i = 1; i < 10000; i++)
 		{
-			if (depth < (float)(bandDepth * i))
+			if (depth < bandDepth * i)
 			{
 				return result;
 			}

@@ -110,7 +110,7 @@ public class Tile_Destructible : Tile
 			DestroyTile(by, KillReason.Digger);
 			return;
 		}
-		int level = damageLevels - Mathf.RoundToInt((float)hitsLeft / (float)hitsRequired * (float)damageLevels);
+		int level = damageLevels - Mathf.RoundToInt((float)hitsLeft / hitsRequired * damageLevels);
 		SetDamageLevel(level);
 		if (CM.inst.CheckEffectPosition(_transform.position))
 		{
