@@ -79,11 +79,11 @@ public class Tile : PooledObject
 			{
 				if (tileType == TileType.DestructibleKill)
 				{
-					_meshFilter.mesh = ((!(TM.inst.current.themeLavaJoins[neighborCost] != null)) ? null : TM.inst.themeItems[currentThemeIndex].theme.themeLavaJoins[neighborCost]);
+					_meshFilter.mesh = ((TM.inst.current.themeLavaJoins[neighborCost] == null) ? null : TM.inst.themeItems[currentThemeIndex].theme.themeLavaJoins[neighborCost]);
 				}
 				else if (tileType == TileType.InvincibleVisible)
 				{
-					_meshFilter.mesh = ((!(TM.inst.themeInvincibleJoins[neighborCost] != null)) ? null : TM.inst.themeInvincibleJoins[neighborCost]);
+					_meshFilter.mesh = ((TM.inst.themeInvincibleJoins[neighborCost] == null) ? null : TM.inst.themeInvincibleJoins[neighborCost]);
 					if (_meshTransform == null)
 					{
 						_meshTransform = _meshFilter.transform;
@@ -92,7 +92,7 @@ public class Tile : PooledObject
 				}
 				else
 				{
-					_meshFilter.mesh = ((!(TM.inst.current.themeMeshJoins[neighborCost] != null)) ? null : TM.inst.themeItems[currentThemeIndex].theme.themeMeshJoins[neighborCost]);
+					_meshFilter.mesh = ((TM.inst.current.themeMeshJoins[neighborCost] == null) ? null : TM.inst.themeItems[currentThemeIndex].theme.themeMeshJoins[neighborCost]);
 				}
 				_meshFilter.gameObject.transform.localEulerAngles = new Vector3(0f, 180f, 0f);
 			}
@@ -116,7 +116,7 @@ public class Tile : PooledObject
 						currentChunk.tileJoins.Add(neighbours[i]);
 					}
 				}
-				if (!(_meshFilter != null))
+				if (_meshFilter == null)
 				{
 					continue;
 				}
@@ -191,7 +191,7 @@ public class Tile : PooledObject
 	{
 		for (int i = 0; i < neighbours.Length; i++)
 		{
-			if (!(neighbours[i] != null))
+			if (neighbours[i] == null)
 			{
 				continue;
 			}
