@@ -28,18 +28,18 @@ public class Chunk_FirstPlayTutorial : Chunk {
 
         LM.inst.practiceMode = true;
 
-        var b = LM.inst.SpawnBadGuy(BadGuyType.HorizontalTunneller, _root.TransformPoint(new Vector3(0, -23, 0)), Quaternion.identity) as Digger_BadGuy_Horizontal;
-        if (b != null)
+        var firstTunneller = LM.inst.SpawnBadGuy(BadGuyType.HorizontalTunneller, _root.TransformPoint(new Vector3(0, -23, 0)), Quaternion.identity) as Digger_BadGuy_Horizontal;
+        if (firstTunneller != null)
         {
-            b.isTutorial = true;
-            b.ChangeDirection(DiggerMoveDirection.Right);
+            firstTunneller.isTutorial = true;
+            firstTunneller.ChangeDirection(DiggerMoveDirection.Right);
         }
 
-        var b2 = LM.inst.SpawnBadGuy(BadGuyType.HorizontalTunneller, _root.TransformPoint(new Vector3(-5, -22, 0)), Quaternion.identity) as Digger_BadGuy_Horizontal;
-        if (b2 != null)
+        var secondTunneller = LM.inst.SpawnBadGuy(BadGuyType.HorizontalTunneller, _root.TransformPoint(new Vector3(-5, -22, 0)), Quaternion.identity) as Digger_BadGuy_Horizontal;
+        if (secondTunneller != null)
         {
-            b2.isTutorial = true;
-            b2.ChangeDirection(DiggerMoveDirection.Right);
+            secondTunneller.isTutorial = true;
+            secondTunneller.ChangeDirection(DiggerMoveDirection.Right);
         }
 
         LM.inst.overrideSpawnPoint = true;
@@ -196,9 +196,9 @@ public class Chunk_FirstPlayTutorial : Chunk {
 
     public void LogTutorial(int step)
     {
-        string e = "Tutorial";
-        Dictionary<string, object> dictionary = new Dictionary<string, object>();
-        dictionary.Add("Step", step);
-        Analytics.CustomEvent(e, dictionary);
+        string eventName = "Tutorial";
+        Dictionary<string, object> parameters = new Dictionary<string, object>();
+        parameters.Add("Step", step);
+        Analytics.CustomEvent(eventName, parameters);
     }
 }
