@@ -46,7 +46,7 @@ public class UIGameOverState_Level : UIGameOverState {
         int startingLevelCost = Mathf.RoundToInt(100 * Mathf.Pow(1.25f, startingLevel));
 
         int balance = 0;
-        float startingVal = (float)GM.inst.currentSaveData.currentDepthTotal / (float)startingLevelCost;
+        float startingVal = (float)GM.inst.currentSaveData.currentDepthTotal / startingLevelCost;
 
         //Start and animate to what we've raced for this run.
         float finalVal = 1;
@@ -67,7 +67,7 @@ public class UIGameOverState_Level : UIGameOverState {
         }
         else
         {
-            finalVal = (float)GM.inst.currentSaveData.currentDepthTotal / (float)startingLevelCost;
+            finalVal = (float)GM.inst.currentSaveData.currentDepthTotal / startingLevelCost;
         }
 
         bool loop = true;
@@ -140,7 +140,7 @@ public class UIGameOverState_Level : UIGameOverState {
                 }
             }
 
-             finalVal = Mathf.Clamp01((float)GM.inst.currentSaveData.currentDepthTotal / (float)startingLevelCost);
+             finalVal = Mathf.Clamp01((float)GM.inst.currentSaveData.currentDepthTotal / startingLevelCost);
 
             if (loop)
             {

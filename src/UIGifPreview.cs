@@ -22,14 +22,14 @@ public class UIGifPreview : MonoBehaviour
 		{
 			_rawImage.texture = LM.inst.recorder.screenshot;
 		}
-		float num = 320f / (float)LM.inst.recorder.height * (float)LM.inst.recorder.width;
+		float previewWidth = 320f / LM.inst.recorder.height * LM.inst.recorder.width;
 		if (imageRect != null)
 		{
-			imageRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, num);
+			imageRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, previewWidth);
 		}
 		if (backRect != null)
 		{
-			backRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, Mathf.Max(num + extraWidth, backRect.rect.width));
+			backRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, Mathf.Max(previewWidth + extraWidth, backRect.rect.width));
 		}
 		frame = 0;
 	}
