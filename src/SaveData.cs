@@ -6,7 +6,7 @@ using TinyJSON;
 public class SaveData
 {
 	// Max amount of coins the player can have
-	public const int MAX_COINS = 2147483647;
+	public const int MAX_COINS = int.MaxValue;
 
 	[Exclude] public DateTime originTime;
 	[Exclude] public DateTime saveTime;
