@@ -228,9 +228,9 @@ public class Panel_GameOver : UIContainer
         // resources
         if (LM.inst.practiceMode == false && Digger_Player.PrimaryPlayer.cashEarned > 0)
         {
-            float d = (1 + (GM.inst.currentSaveData.level  - (Digger_Player.PrimaryPlayer.levelled ? 0 : 1)) * 0.02f);
+            float levelFactor = (1 + (GM.inst.currentSaveData.level  - (Digger_Player.PrimaryPlayer.levelled ? 0 : 1)) * 0.02f);
             int curGemValToCheck = GM.inst.currentSaveData.leftOverGems + Digger_Player.PrimaryPlayer.cashEarned + adBonusGems;
-            float totalTemp = curGemValToCheck * (0.03f * d);
+            float totalTemp = curGemValToCheck * (0.03f * levelFactor);
             if (totalTemp >= 1)
             {
                 statesToShow.Add(GameOverState.Resource);
