@@ -106,10 +106,10 @@ public sealed class Panel_GiftPackAward : UIContainer
 			return;
 		}
 		this.starBurst.Rotate(Vector3.forward * Time.deltaTime * this.spinSpeed);
-		bool flag = Screen.height > Screen.width;
-		if (this.isVertical != flag || this.cachedCardCount != this.currentCardCount)
+		bool vertical = Screen.height > Screen.width;
+		if (this.isVertical != vertical || this.cachedCardCount != this.currentCardCount)
 		{
-			this.isVertical = flag;
+			this.isVertical = vertical;
 			this.cachedCardCount = this.currentCardCount;
 			this.RepositionCardRects();
 		}
@@ -117,39 +117,39 @@ public sealed class Panel_GiftPackAward : UIContainer
 
 	private void RepositionCardRects()
 	{
-		int num = (!this.isVertical) ? 6 : 3;
-		float num2 = Mathf.Clamp(this.currentCardCount - 1, 0, 100) * -60f;
+		int cardsPerRow = (!this.isVertical) ? 6 : 3;
+		float rowStartX = Mathf.Clamp(this.currentCardCount - 1, 0, 100) * -60f;
 		if (this.isVertical)
 		{
-			num2 = Mathf.Clamp(num2, -120f, 0f);
+			rowStartX = Mathf.Clamp(rowStartX, -120f, 0f);
 		}
 		else
 		{
-			num2 = Mathf.Clamp(num2, -300f, 0f);
+			rowStartX = Mathf.Clamp(rowStartX, -300f, 0f);
 		}
-		float num3 = -100f;
-		float num4 = 190f;
+		float y = -100f;
+		float rowSpacing = 190f;
 		if (this.currentCardCount < 4)
 		{
-			num3 = -150f;
+			y = -150f;
 		}
 		else if (this.currentCardCount > 9)
 		{
-			num4 = 170f;
+			rowSpacing = 170f;
 		}
-		int num5 = 0;
-		float num6 = num2;
+		int column = 0;
+		float x = rowStartX;
 		for (int i = 0; i < this.currentCardCount; i++)
 		{
-			Go.to(this.cardPosRects[i], 0.3f, new GoTweenConfig().anchoredPosition(new Vector2(num6, num3), false).setEaseType(GoEaseType.QuadOut));
+			Go.to(this.cardPosRects[i], 0.3f, new GoTweenConfig().anchoredPosition(new Vector2(x, y), false).setEaseType(GoEaseType.QuadOut));
 			Go.to(this.giftCards[i].rootRect, 0.3f, new GoTweenConfig().scale(new Vector3(0.75f, 0.75f, 0.75f), false).setEaseType(GoEaseType.QuadOut));
-			num6 += 120f;
-			num5++;
-			if (num5 == num)
+			x += 120f;
+			column++;
+			if (column == cardsPerRow)
 			{
-				num5 = 0;
-				num6 = num2;
-				num3 -= num4;
+				column = 0;
+				x = rowStartX;
+				y -= rowSpacing;
 			}
 		}
 	}
@@ -204,8 +204,7 @@ public sealed class Panel_GiftPackAward : UIContainer
 			SM.inst.PlaySFX(SFXType.UI_BUTTON_UP, default(Vector3));
 			this.SetBackHighlight(this.cardPosRects[i], 0f);
 			this.tapCanvas.alpha = 0f;
-			int currentCardCount = this.currentCardCount;
-			this.currentCardCount = currentCardCount + 1;
+			this.currentCardCount++;
 			Go.killAllTweensWithTarget(this.giftCards[i].transform);
 			AnchoredPositionTweenProperty positionProperty = new AnchoredPositionTweenProperty(Vector2.zero, false);
 			ScaleTweenProperty scaleProperty = new ScaleTweenProperty(Vector3.one, false);
@@ -263,7 +262,7 @@ public sealed class Panel_GiftPackAward : UIContainer
 		}
 		if (this.openingPack.cards.Count > 1)
 		{
-			GM.inst.currentSaveData.miscellaneousEvents.Add(4, 1);
+			GM.inst.currentSaveData.miscellaneousEvents.Add((int)MiscellaneousEvent.GiftPacksOpened, 1);
 		}
 		GM.inst.SaveGame(true, true);
 		if (this.firstGiftRoot.activeSelf)
@@ -285,7 +284,7 @@ public sealed class Panel_GiftPackAward : UIContainer
 		}
 		if (this.openingPack.cardSet != null && this.openingPack.cardSet.CanEquip())
 		{
-			Panel_ConfirmPrompt.inst.DisplayPrompt("PROMPT_EQUIPSET", "OK", "LATER", new Action<bool>(this.EquipConfirmationPrompt));
+			Panel_ConfirmPrompt.inst.DisplayPrompt("PROMPT_EQUIPSET", "OK", "LATER", this.EquipConfirmationPrompt);
 			while (!this.selected)
 			{
 				yield return null;
