@@ -76,56 +76,53 @@ public class Panel_Missions : UIContainer
 		if (!this.initialPopulate)
 		{
 			this.initialPopulate = true;
-			float num = 0f;
-			bool flag = false;
-			UIMissionWidget uimissionWidget = null;
-			float num2 = 0f;
+			bool stackedWidgets = false;
+			UIMissionWidget widget = null;
+			float totalHeight = 0f;
 			using (Dictionary<int, List<MissionDetails>>.Enumerator enumerator = this.levelMissions.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
 					KeyValuePair<int, List<MissionDetails>> kvp = enumerator.Current;
-					Vector2 zero = Vector2.zero;
+					Vector2 position = Vector2.zero;
 					if (this.containers.Count > 0)
 					{
-						zero = this.containers[this.containers.Count - 1]._transform.anchoredPosition - -new Vector2(0f, this.containers[this.containers.Count - 1]._transform.rect.y - this.padding);
+						position = this.containers[this.containers.Count - 1]._transform.anchoredPosition + new Vector2(0f, this.containers[this.containers.Count - 1]._transform.rect.y - this.padding);
 					}
-					Vector2 b = Vector2.zero;
-					Vector2 a = zero;
-					UIMissionContainer uimissionContainer = UnityEngine.Object.Instantiate<UIMissionContainer>(this.containerPrefab, this.containerPrefab._transform.position, this.containerPrefab._transform.rotation, this.missionWidgetParent);
-					if (uimissionContainer != null)
+					Vector2 size = Vector2.zero;
+					UIMissionContainer container = UnityEngine.Object.Instantiate<UIMissionContainer>(this.containerPrefab, this.containerPrefab._transform.position, this.containerPrefab._transform.rotation, this.missionWidgetParent);
+					if (container != null)
 					{
-						uimissionContainer._transform.anchoredPosition = a;
-						uimissionContainer.gameObject.SetActive(true);
-						uimissionContainer._transform.SetAsFirstSibling();
-						this.containers.Add(uimissionContainer);
+						container._transform.anchoredPosition = position;
+						container.gameObject.SetActive(true);
+						container._transform.SetAsFirstSibling();
+						this.containers.Add(container);
 					}
-					zero = new Vector2(0f, -60f);
+					position = new Vector2(0f, -60f);
 					for (int i = 0; i < kvp.Value.Count; i++)
 					{
-						uimissionWidget = UnityEngine.Object.Instantiate<UIMissionWidget>(this.missionPrefab, this.missionPrefab._rootTransform.position, this.missionPrefab._rootTransform.rotation, uimissionContainer._transform);
-						uimissionWidget.Populate(MM.inst.missions[i], this);
-						if (uimissionContainer.widgets.Count > 0)
+						widget = UnityEngine.Object.Instantiate<UIMissionWidget>(this.missionPrefab, this.missionPrefab._rootTransform.position, this.missionPrefab._rootTransform.rotation, container._transform);
+						widget.Populate(MM.inst.missions[i], this);
+						if (container.widgets.Count > 0)
 						{
-							zero.y -= Mathf.Abs(uimissionContainer.widgets[uimissionContainer.widgets.Count - 1]._rootTransform.rect.min.y) + this.padding;
-							num = Mathf.Abs(zero.y);
-							flag = true;
+							position.y -= Mathf.Abs(container.widgets[container.widgets.Count - 1]._rootTransform.rect.min.y) + this.padding;
+							stackedWidgets = true;
 						}
-						uimissionWidget._rootTransform.anchoredPosition = zero;
-						uimissionWidget.gameObject.SetActive(true);
-						uimissionWidget.Populate(kvp.Value[i], this);
-						this.missionWidgets.Add(uimissionWidget);
-						uimissionContainer.widgets.Add(uimissionWidget);
-						b.y += uimissionWidget._rootTransform.rect.height + this.padding;
+						widget._rootTransform.anchoredPosition = position;
+						widget.gameObject.SetActive(true);
+						widget.Populate(kvp.Value[i], this);
+						this.missionWidgets.Add(widget);
+						container.widgets.Add(widget);
+						size.y += widget._rootTransform.rect.height + this.padding;
 					}
-					uimissionContainer._transform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, b.y + 60f);
-					num2 += Mathf.Abs(uimissionContainer._transform.rect.y);
-					uimissionContainer.Populate(kvp.Key);
+					container._transform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, size.y + 60f);
+					totalHeight += Mathf.Abs(container._transform.rect.y);
+					container.Populate(kvp.Key);
 				}
 			}
-			if (flag)
+			if (stackedWidgets)
 			{
-				this.missionWidgetParent.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, num2 + 80f);
+				this.missionWidgetParent.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, totalHeight + 80f);
 			}
 		}
 		else
@@ -140,22 +137,22 @@ public class Panel_Missions : UIContainer
 			}
 		}
 		int count = this.missionWidgets.Count;
-		int num3 = -1;
+		int firstComplete = -1;
 		for (int l = 0; l < count; l++)
 		{
 			if (this.missionWidgets[l].CachedMissionDetails.IsComplete())
 			{
-				num3 = l;
+				firstComplete = l;
 				break;
 			}
 		}
-		if (num3 != -1)
+		if (firstComplete != -1)
 		{
-			float y = ((RectTransform)this.missionWidgets[num3]._rootTransform.parent).anchoredPosition.y;
-			float num4 = y / this.missionWidgetParent.sizeDelta.y;
-			this.scroller.verticalNormalizedPosition = 1f - Mathf.Abs(num4);
-			float num5 = 0.25f * ((float)num3 / (float)count);
-			this.scroller.verticalNormalizedPosition -= num5;
+			float y = ((RectTransform)this.missionWidgets[firstComplete]._rootTransform.parent).anchoredPosition.y;
+			float normalizedY = y / this.missionWidgetParent.sizeDelta.y;
+			this.scroller.verticalNormalizedPosition = 1f - Mathf.Abs(normalizedY);
+			float offset = 0.25f * ((float)firstComplete / count);
+			this.scroller.verticalNormalizedPosition -= offset;
 		}
 	}
 
