@@ -75,11 +75,11 @@ public class UIRectArea : MonoBehaviour
 		if (currentMoveDir == MoveDir.None && Input.GetMouseButtonDown(0))
 		{
 			downPos = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
-			float num = (float)Screen.height * 0.5f;
-			num += 90f;
-			float num2 = num - num * 0.4f;
-			float num3 = num + num * 0.4f;
-			if (downPos.y > num2 && downPos.y < num3)
+			float bandCentre = (float)Screen.height * 0.5f;
+			bandCentre += 90f;
+			float bandBottom = bandCentre - bandCentre * 0.4f;
+			float bandTop = bandCentre + bandCentre * 0.4f;
+			if (downPos.y > bandBottom && downPos.y < bandTop)
 			{
 				isDown = true;
 				delta.x = 0f;
@@ -138,8 +138,8 @@ public class UIRectArea : MonoBehaviour
 		{
 			delta = new Vector2(Input.mousePosition.x - downPos.x, Input.mousePosition.y - downPos.y);
 			inertia.x = delta.x;
-			float num4 = (!(Screen.dpi == 0f)) ? (Screen.dpi * 0.2f) : ((float)Screen.width * 0.05f);
-			if (currentMoveDir == MoveDir.None && delta.magnitude > num4 * 0.066f)
+			float dragUnit = (!(Screen.dpi == 0f)) ? (Screen.dpi * 0.2f) : ((float)Screen.width * 0.05f);
+			if (currentMoveDir == MoveDir.None && delta.magnitude > dragUnit * 0.066f)
 			{
 				if (Mathf.Abs(delta.x) > Mathf.Abs(delta.y) * 0.5f)
 				{
@@ -194,7 +194,7 @@ public class UIRectArea : MonoBehaviour
 			{
 				Panel_CardInventory.inst.SetCurrentCard();
 			}
-			if (!(Panel_CardInventory.inst.currentCard != null))
+			if (Panel_CardInventory.inst.currentCard == null)
 			{
 				return;
 			}
@@ -247,10 +247,10 @@ public class UIRectArea : MonoBehaviour
 			}
 			indexer = Mathf.RoundToInt(Panel_CardInventory.inst.scrollingRect.anchoredPosition.x / 150f);
 			ideal = indexer * 150;
-			float f = Panel_CardInventory.inst.scrollingRect.anchoredPosition.x - ideal;
-			float num5 = Mathf.Abs(inertia.x);
+			float offsetFromIdeal = Panel_CardInventory.inst.scrollingRect.anchoredPosition.x - ideal;
+			float speed = Mathf.Abs(inertia.x);
 			Panel_CardInventory.inst.SetCurrentCard();
-			if (num5 < 3f && num5 < Mathf.Abs(f))
+			if (speed < 3f && speed < Mathf.Abs(offsetFromIdeal))
 			{
 				inertia.x = 0f;
 				currentMoveDir = MoveDir.None;
@@ -264,9 +264,9 @@ public class UIRectArea : MonoBehaviour
 		{
 			indexer = Mathf.RoundToInt(Panel_CardInventory.inst.scrollingRect.anchoredPosition.x / 150f);
 			ideal = indexer * 150;
-			Vector2 anchoredPosition2 = Panel_CardInventory.inst.scrollingRect.anchoredPosition;
-			anchoredPosition2.x = Mathf.Lerp(anchoredPosition2.x, ideal, Time.deltaTime * 5f);
-			Panel_CardInventory.inst.scrollingRect.anchoredPosition = anchoredPosition2;
+			Vector2 anchoredPosition = Panel_CardInventory.inst.scrollingRect.anchoredPosition;
+			anchoredPosition.x = Mathf.Lerp(anchoredPosition.x, ideal, Time.deltaTime * 5f);
+			Panel_CardInventory.inst.scrollingRect.anchoredPosition = anchoredPosition;
 			if (oldIndexer != indexer)
 			{
 				Panel_CardInventory.inst.SetCurrentCard();
@@ -278,7 +278,7 @@ public class UIRectArea : MonoBehaviour
 	private void SetCurrentCard()
 	{
 		Panel_CardInventory.inst.SetCurrentCard();
-		if (!(Panel_CardInventory.inst.currentCard != null))
+		if (Panel_CardInventory.inst.currentCard == null)
 		{
 			return;
 		}
