@@ -38,10 +38,10 @@ public class Panel_Language : UIContainer
 
 	private void SetButton()
 	{
-		string text = Language.CurrentLanguage().ToString().ToUpper();
+		string languageCode = Language.CurrentLanguage().ToString().ToUpper();
 		for (int i = 0; i < this.languageButtons.Length; i++)
 		{
-			this.languageButtons[i].SetDisabled(this.languageButtons[i].gameObject.name.Contains(text));
+			this.languageButtons[i].SetDisabled(this.languageButtons[i].gameObject.name.Contains(languageCode));
 		}
 	}
 

@@ -13,21 +13,21 @@ public class Panel_NotificationRequest : UIContainer
 		{
 			return;
 		}
-		string text = "DIGBOT_NOTIFICATION_REQUEST";
+		string messageKey = "DIGBOT_NOTIFICATION_REQUEST";
 		switch (context)
 		{
 		case Panel_NotificationRequest.NotificationRequestContext.Shop:
-			text = "SHOP_NOTIFICATION_REQUEST";
+			messageKey = "SHOP_NOTIFICATION_REQUEST";
 			break;
 		case Panel_NotificationRequest.NotificationRequestContext.WeekendDeal:
-			text = "WEEKEND_NOTIFICATION_REQUEST";
+			messageKey = "WEEKEND_NOTIFICATION_REQUEST";
 			break;
 		case Panel_NotificationRequest.NotificationRequestContext.Settings:
-			text = "SETTINGS_NOTIFICATION_REQUEST";
+			messageKey = "SETTINGS_NOTIFICATION_REQUEST";
 			break;
 		}
 		GM.inst.currentSaveData.askedForNotifications = true;
-		this.messageText.PopulateText(text, new string[0]);
+		this.messageText.PopulateText(messageKey, new string[0]);
 		this._root.SetActive(true);
 		base.FocusOnThis();
 	}

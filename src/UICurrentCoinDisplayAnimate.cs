@@ -22,7 +22,7 @@ public class UICurrentCoinDisplayAnimate : MonoBehaviour
 
 	private void Update()
 	{
-		if (GM.inst.currentSaveData != null && !(coinLabel.text == null) && animate)
+		if (GM.inst.currentSaveData != null && coinLabel.text != null && animate)
 		{
 			if (!(nextTimeSkip > Time.unscaledTime))
 			{
@@ -41,9 +41,9 @@ public class UICurrentCoinDisplayAnimate : MonoBehaviour
 				}
 				if (coinRect != null)
 				{
-					float num = coinLabel.preferredWidth;
-					float num2 = -(num * 1f);
-					coinRect.anchoredPosition = new Vector2(num2, 0f);
+					float width = coinLabel.preferredWidth;
+					float pos = -(width * 1f);
+					coinRect.anchoredPosition = new Vector2(pos, 0f);
 				}
 				if (currentCoins == GM.inst.currentSaveData.coins)
 				{

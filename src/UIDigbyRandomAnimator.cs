@@ -33,8 +33,8 @@ public class UIDigbyRandomAnimator : MonoBehaviour
 		{
 			return;
 		}
-		int num = Random.Range(0, 100);
-		if (!dblBlinking && num > 80)
+		int roll = Random.Range(0, 100);
+		if (!dblBlinking && roll > 80)
 		{
 			dblBlinking = true;
 			blinkCount = 0;
@@ -60,7 +60,7 @@ public class UIDigbyRandomAnimator : MonoBehaviour
 			}
 			return;
 		}
-		if (!blinking && num > 50)
+		if (!blinking && roll > 50)
 		{
 			blinking = true;
 			_image.sprite = blinkSprite;

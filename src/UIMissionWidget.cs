@@ -41,13 +41,13 @@ public class UIMissionWidget : MonoBehaviour
 		{
 			missionName.PopulateText(details.missionPublicName);
 		}
-		bool flag = details.Data.level > starsOn.Length;
+		bool allLevelsDone = details.Data.level > starsOn.Length;
 		for (int i = 0; i < starsOn.Length; i++)
 		{
 			starsOn[i].SetActive(i < details.Data.level - 1);
 			starsOff[i].SetActive(i >= details.Data.level - 1);
 		}
-		if (!flag)
+		if (!allLevelsDone)
 		{
 			if (missionNormalisedProgress != null)
 			{

@@ -10,8 +10,8 @@ public class UINewCard : MonoBehaviour
 
 	private void Update()
 	{
-		float num = 0.6f + (Mathf.PingPong(Time.time, 1f) + 0.5f) * 0.35f;
-		starBurst.localScale = new Vector3(num, num, num);
+		float scale = 0.6f + (Mathf.PingPong(Time.time, 1f) + 0.5f) * 0.35f;
+		starBurst.localScale = new Vector3(scale, scale, scale);
 		starBurst2.Rotate(Vector3.forward * Time.deltaTime * spinSpeed);
 	}
 }
