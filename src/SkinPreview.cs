@@ -60,7 +60,7 @@ public class SkinPreview : MonoBehaviour
 
 	public void ToggleDrill(bool state)
 	{
-		if ((Object)drillRoot != (Object)null && drillRoot.activeSelf != state)
+		if (drillRoot != null && drillRoot.activeSelf != state)
 		{
 			drillRoot.SetActive(state);
 		}
@@ -70,7 +70,7 @@ public class SkinPreview : MonoBehaviour
 	{
 		currentState = state;
 		ToggleDrill(state == PreviewState.Highlighted || state == PreviewState.Selected);
-		if ((Object)_skinnedMeshRenderer != (Object)null)
+		if (_skinnedMeshRenderer != null)
 		{
 			_skinnedMeshRenderer.quality = ((state == PreviewState.Highlighted) ? SkinQuality.Bone4 : SkinQuality.Bone2);
 		}
@@ -78,7 +78,7 @@ public class SkinPreview : MonoBehaviour
 		{
 			return;
 		}
-		if ((Object)_animator != (Object)null)
+		if (_animator != null)
 		{
 			switch (state)
 			{
@@ -93,7 +93,7 @@ public class SkinPreview : MonoBehaviour
 				break;
 			}
 		}
-		if ((Object)drillRoot == (Object)null)
+		if (drillRoot == null)
 		{
 			return;
 		}
@@ -109,7 +109,7 @@ public class SkinPreview : MonoBehaviour
 
 	public void UpdatePreview()
 	{
-		if ((Object)drillSpinner == (Object)null)
+		if (drillSpinner == null)
 		{
 			return;
 		}
