@@ -198,7 +198,7 @@ public class Panel_CardInventory : UIContainer {
         extraButtons.SetCanvas(GM.inst.currentSaveData.NumRuns > 2, 0f);
         if (cardState == ShowCardsStat.Cards)
         {
-            if (GM.inst.currentSaveData.currentDeck.Count == 63)
+            if (GM.inst.currentSaveData.currentDeck.Count == CardM.COLLECTOR_ACHIEVEMENT_REQ)
             {
                 AchievementManager.inst.UnlockAchievement("COLLECTOR");
             }
@@ -637,7 +637,7 @@ public class Panel_CardInventory : UIContainer {
     {
         UIRectArea.inst.blockInput = true;
         UIRectArea.inst.oldIndexer = -1;
-        UICardSlot temp = null;
+        UICardSlot previousSlot = null;
         int cardID = -1;
         if (currentCard != null)
         {
@@ -655,10 +655,10 @@ public class Panel_CardInventory : UIContainer {
         yield return new WaitForSeconds(0.33f);
         float x = Populate(cardID);
         yield return new WaitForSeconds(0.33f);
-        temp = spawnedCardSlots.Find((UICardSlot p) => p.cachedCard.uniqueCardId == cardID);
-        if (temp != null)
+        previousSlot = spawnedCardSlots.Find((UICardSlot p) => p.cachedCard.uniqueCardId == cardID);
+        if (previousSlot != null)
         {
-            SetCurrentCard(temp);
+            SetCurrentCard(previousSlot);
             scrollingRect.anchoredPosition = new Vector2(0f - x, scrollingRect.anchoredPosition.y);
         }
         else
