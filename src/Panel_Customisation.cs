@@ -241,13 +241,13 @@ public class Panel_Customisation : UIContainer
         }
 
         // random theme
-        ThemePreview themePicker2 = Instantiate(randomThemePreviewPrefab, themePreviewRoot.position, themePreviewRoot.rotation, themePreviewRoot);
-        if (themePicker2 != null)
+        ThemePreview randomThemePicker = Instantiate(randomThemePreviewPrefab, themePreviewRoot.position, themePreviewRoot.rotation, themePreviewRoot);
+        if (randomThemePicker != null)
         {
-            spawnedThemePreviews.Add(themePicker2);
-            themePicker2.root.localPosition += Vector3.right * ((spawnedThemePreviews.Count - 1) * themeSpacing);
-            themePicker2.unselectedScale = themePicker2.root.localScale = new Vector3(0.5f, 0.5f, 0.5f);
-            themePicker2.selectedScale = selectedScale;
+            spawnedThemePreviews.Add(randomThemePicker);
+            randomThemePicker.root.localPosition += Vector3.right * ((spawnedThemePreviews.Count - 1) * themeSpacing);
+            randomThemePicker.unselectedScale = randomThemePicker.root.localScale = new Vector3(0.5f, 0.5f, 0.5f);
+            randomThemePicker.selectedScale = selectedScale;
         }
 
         // player skins
@@ -269,13 +269,13 @@ public class Panel_Customisation : UIContainer
         // random skin
         unselectedScale = new Vector3(0.5f, 0.5f, 0.5f);
         selectedScale = new Vector3(1f, 1f, 1f);
-        SkinPreview skinPreview2 = Instantiate(randomSkinPrefab, playerPreviewRoot.position, playerPreviewRoot.rotation, playerPreviewRoot);
-        if (skinPreview2 != null)
+        SkinPreview randomSkinPreview = Instantiate(randomSkinPrefab, playerPreviewRoot.position, playerPreviewRoot.rotation, playerPreviewRoot);
+        if (randomSkinPreview != null)
         {
-            spawnedPlayerPreviews.Add(skinPreview2);
-            skinPreview2._root.localPosition += Vector3.right * ((spawnedPlayerPreviews.Count - 1) * playerSpacing);
-            skinPreview2.unselectedScale = skinPreview2._root.localScale = unselectedScale;
-            skinPreview2.selectedScale = selectedScale;
+            spawnedPlayerPreviews.Add(randomSkinPreview);
+            randomSkinPreview._root.localPosition += Vector3.right * ((spawnedPlayerPreviews.Count - 1) * playerSpacing);
+            randomSkinPreview.unselectedScale = randomSkinPreview._root.localScale = unselectedScale;
+            randomSkinPreview.selectedScale = selectedScale;
         }
     }
 
