@@ -425,16 +425,16 @@ public class CardM : MonoBehaviour
 
 		}
 
-		List<Card> allSets = new List<Card>(availableCards);
+		List<Card> allCards = new List<Card>(availableCards);
 		while(s == null)
 		{
-			int randomSet = UnityEngine.Random.Range(0,allSets.Count);
-			if(GM.inst.currentSaveData.servedFeaturedCards.Contains(allSets[randomSet].uniqueCardId))
+			int randomCard = UnityEngine.Random.Range(0,allCards.Count);
+			if(GM.inst.currentSaveData.servedFeaturedCards.Contains(allCards[randomCard].uniqueCardId))
 			{
-				allSets.RemoveAt(randomSet);
+				allCards.RemoveAt(randomCard);
 			}
 			else
-				s = allSets[randomSet];
+				s = allCards[randomCard];
 		}
 		return s;
 	}
@@ -452,13 +452,13 @@ public class CardM : MonoBehaviour
 		CardRarity[] cardArray = GenerateCardArray(GM.inst.currentShopInventory.freComCar,0,0);
 
 
-		TimeSpan nowTime = GM.inst.currentSaveData.TimeGiftHasSpentUnopened();
+		TimeSpan unopenedTime = GM.inst.currentSaveData.TimeGiftHasSpentUnopened();
 
 		Debug.Log(string.Format("Time spent since last free gift: {0}d {1}h {2}m", 
-			nowTime.Days, 
-			nowTime.Hours,
-			nowTime.Minutes));
-		if(nowTime.TotalDays >= 3)
+			unopenedTime.Days, 
+			unopenedTime.Hours,
+			unopenedTime.Minutes));
+		if(unopenedTime.TotalDays >= 3)
 		{
 			cardArray = GenerateCardArray(GM.inst.currentShopInventory.freComCar-1,0,1);
 			doRareRoll = false;
