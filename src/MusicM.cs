@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// Music: a blank clip per MusicState; the volume follows the save's music volume and mute every frame.
+// Music: a clip per MusicState; the volume follows the save's music volume and mute every frame.
 public class MusicM : MonoBehaviour
 {
 	public static MusicM inst = null;

@@ -64,7 +64,7 @@ public class Panel_Settings : UIContainer
 		Application.targetFrameRate = Save.opt_conserveBattery ? 30 : 60;
 	}
 
-	// A row's button (the typed `click Panel_Settings.OnClickedRow N`).
+	// Clicks the row at index, as its own button does.
 	public void OnClickedRow(int index)
 	{
 		buttons[index].OnClicked();

@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 
-// Sound effects: one blank clip per SFXType through the effects source, the drill loop on its own source.
+// Sound effects: one clip per SFXType through the effects source, the drill loop on its own source.
 public class SM : MonoBehaviour
 {
 	public static SM inst = null;
