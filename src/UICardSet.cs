@@ -45,7 +45,7 @@ public class UICardSet : MonoBehaviour
             {
                 CardData d = set.contents[i].CreateData();
 
-                d.timeRemaining = 120;
+                d.timeRemaining = CardM.inst.cardSetDuration;
                 if (GM.inst.currentSaveData.hasTimeDoubler)
                     d.timeRemaining *= 2f;
 

@@ -25,7 +25,7 @@ public class UIShopWidget_FeaturedCard : UIShopWidget
             {
                 CardData data = card.CreateData();
 
-                data.timeRemaining = 120f;
+                data.timeRemaining = CardM.inst.featuredCardDuration;
                 
                 if (GM.inst.currentSaveData.hasTimeDoubler)
                     data.timeRemaining *= 2f;

@@ -31,7 +31,7 @@ public class UIShopWidget_FeaturedSet : UIShopWidget
             for (int c = 0; c < featuredCardSlots.Length; c++)
             {
                 CardData data = set.contents[c].CreateData();
-                data.timeRemaining  = 120f;
+                data.timeRemaining  = CardM.inst.cardSetDuration;
                 if (GM.inst.currentSaveData.hasTimeDoubler)
                     data.timeRemaining *= 2f;
                 CardData prevData   = GM.inst.currentSaveData.GetCardData(set.contents[c]);
