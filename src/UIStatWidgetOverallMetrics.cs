@@ -23,13 +23,13 @@ public class UIStatWidgetOverallMetrics : UIStatWidget
                 TimeSpan timeSpan = TimeSpan.FromSeconds(Panel_Stats.inst.saveDataContainer.timeStat.total);
                 if (timeSpan.TotalMinutes > 60)
                 {
-                    return string.Format("{0}h{1}m{2}s", (int)timeSpan.TotalHours, (int)timeSpan.Minutes, (int)timeSpan.Seconds);
+                    return string.Format("{0}h{1}m{2}s", (int)timeSpan.TotalHours, timeSpan.Minutes, timeSpan.Seconds);
                 }
                 if (timeSpan.TotalSeconds > 60)
                 {
-                    return string.Format("{0}m{1}s", (int)timeSpan.Minutes, (int)timeSpan.Seconds);
+                    return string.Format("{0}m{1}s", timeSpan.Minutes, timeSpan.Seconds);
                 }
-                return string.Format("{0}s", (int)timeSpan.Seconds);
+                return string.Format("{0}s", timeSpan.Seconds);
         }
         return "N/A";
     }
@@ -46,13 +46,13 @@ public class UIStatWidgetOverallMetrics : UIStatWidget
                 TimeSpan timeSpan = TimeSpan.FromSeconds(Panel_Stats.inst.playerContainer.timeStat.total);
                 if (timeSpan.TotalMinutes > 60)
                 {
-                    return string.Format("{0}h{1}m{2}s", (int)timeSpan.TotalHours, (int)timeSpan.Minutes, (int)timeSpan.Seconds);
+                    return string.Format("{0}h{1}m{2}s", (int)timeSpan.TotalHours, timeSpan.Minutes, timeSpan.Seconds);
                 }
                 if (timeSpan.TotalSeconds > 60)
                 {
-                    return string.Format("{0}m{1}s", (int)timeSpan.Minutes, (int)timeSpan.Seconds);
+                    return string.Format("{0}m{1}s", timeSpan.Minutes, timeSpan.Seconds);
                 }
-                return string.Format("{0}s", (int)timeSpan.Seconds);
+                return string.Format("{0}s", timeSpan.Seconds);
         }
         return string.Empty;
     }
