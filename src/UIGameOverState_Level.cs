@@ -28,7 +28,7 @@ public class UIGameOverState_Level : UIGameOverState {
 
 		currentLevelText.PopulateText("LEVEL", GM.inst.currentSaveData.level.ToString());
 
-        int startingLevel = Mathf.RoundToInt(100 * Mathf.Pow(1.25f, GM.inst.currentSaveData.level));
+        int startingLevel = Mathf.RoundToInt(Digger_Player.PrimaryPlayer.baseLevelCost * Mathf.Pow(1.25f, GM.inst.currentSaveData.level));
         int howMuchNeededForNext = startingLevel - GM.inst.currentSaveData.currentDepthTotal;
         levelText.PopulateText("NEXT_LEVEL", howMuchNeededForNext.ToString());
 
@@ -43,7 +43,7 @@ public class UIGameOverState_Level : UIGameOverState {
         int totalDepthReached = Digger_Player.PrimaryPlayer.currentDepthTotalAll;
 
         int startingLevel = GM.inst.currentSaveData.level;
-        int startingLevelCost = Mathf.RoundToInt(100 * Mathf.Pow(1.25f, startingLevel));
+        int startingLevelCost = Mathf.RoundToInt(Digger_Player.PrimaryPlayer.baseLevelCost * Mathf.Pow(1.25f, startingLevel));
 
         int balance = 0;
         float startingVal = (float)GM.inst.currentSaveData.currentDepthTotal / startingLevelCost;
@@ -116,7 +116,7 @@ public class UIGameOverState_Level : UIGameOverState {
                 GM.inst.currentSaveData.currentDepthTotal -= startingLevelCost;
                 GM.inst.currentSaveData.level++;
                 SM.inst.PlaySFX(SFXType.GO_COMPLETE_ONE, Vector3.zero);
-                startingLevelCost = Mathf.RoundToInt(100 * Mathf.Pow(1.25f, GM.inst.currentSaveData.level));
+                startingLevelCost = Mathf.RoundToInt(Digger_Player.PrimaryPlayer.baseLevelCost * Mathf.Pow(1.25f, GM.inst.currentSaveData.level));
                 metersDone = 0;
                 metersLeft = startingLevelCost;
 
